@@ -65,7 +65,7 @@ namespace me.lanrovia.tether.Home
 		public void InitPlaylistsDialog (DozzanSearchResult item)
 		{
 			try {
-				lstPlayLists = clsStaticFunctions.db._PlayListDB.SelectPlayListsUserCreated ();
+				this.lstPlayLists = clsStaticFunctions.db._PlayListDB.SelectPlayListsUserCreated ();
 				LayoutInflater inflater = (LayoutInflater)clsStaticFunctions.sliding.GetSystemService (Context.LayoutInflaterService);
 				View layout = inflater.Inflate (Resource.Layout.add_to_playlist_popup, null);
 				ListView lstPlayLists = (ListView)layout.FindViewById (Resource.Id.lstPlayLists);

@@ -1410,7 +1410,7 @@ namespace me.lanrovia.tether.DB
                 s.ArtistName = playItem.UPDetail_ArtistName;
                 s.ServerPath = playItem.UPDetail_ServerPath;
                 s.LocalPath = playItem.UPDetail_LocalPath;
-                s.Order = playItem.UPDetail_Order;
+                s.Order = OrderNum;
                 s.AllowShare = playItem.UPDetail_AllowShare;
 
 

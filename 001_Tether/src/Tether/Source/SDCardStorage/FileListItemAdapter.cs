@@ -37,7 +37,7 @@ namespace me.lanrovia.tether.SDCardStorage
             catch (System.Exception ex)
             {
                 Xamarin.Insights.Report(ex);
-                me.lanrovia.tether.DB.DataLogic.InsertError("FileListItemAdapter", "FileListItemAdapter Const.", ex.Message + "---" + ex.InnerException);
+                DataLogic.InsertError("FileListItemAdapter", "FileListItemAdapter Const.", ex.Message + "---" + ex.InnerException);
             }
         }
 
@@ -111,7 +111,7 @@ namespace me.lanrovia.tether.SDCardStorage
             catch (System.Exception ex)
             {
                 Xamarin.Insights.Report(ex);
-                me.lanrovia.tether.DB.DataLogic.InsertError("FileListItemAdapter", "GetView", ex.Message + "---" + ex.InnerException);
+                DataLogic.InsertError("FileListItemAdapter", "GetView", ex.Message + "---" + ex.InnerException);
                 return null;
             }
         }
@@ -194,7 +194,7 @@ namespace me.lanrovia.tether.SDCardStorage
             catch (System.Exception ex)
             {
                 Xamarin.Insights.Report(ex);
-                me.lanrovia.tether.DB.DataLogic.InsertError("FileListItemAdapter", "HandelPopupMenu", ex.Message + "---" + ex.InnerException);
+                DataLogic.InsertError("FileListItemAdapter", "HandelPopupMenu", ex.Message + "---" + ex.InnerException);
             }
         }
 
@@ -217,7 +217,7 @@ namespace me.lanrovia.tether.SDCardStorage
                 catch (System.Exception ex)
                 {
                     Xamarin.Insights.Report(ex);
-                    me.lanrovia.tether.DB.DataLogic.InsertError("FileListItemAdapter -- MenuOnClickListener", "OnClick", ex.Message + "---" + ex.InnerException);
+                    DataLogic.InsertError("FileListItemAdapter -- MenuOnClickListener", "OnClick", ex.Message + "---" + ex.InnerException);
                 }
             }
         }
@@ -273,7 +273,7 @@ namespace me.lanrovia.tether.SDCardStorage
             catch (System.Exception ex)
             {
                 Xamarin.Insights.Report(ex);
-                me.lanrovia.tether.DB.DataLogic.InsertError("FileListItemAdapter", "InitPlaylistsDialog", ex.Message + "---" + ex.InnerException);
+                DataLogic.InsertError("FileListItemAdapter", "InitPlaylistsDialog", ex.Message + "---" + ex.InnerException);
             }
         }
 
@@ -295,7 +295,7 @@ namespace me.lanrovia.tether.SDCardStorage
                 catch (System.Exception ex)
                 {
                     Xamarin.Insights.Report(ex);
-                    me.lanrovia.tether.DB.DataLogic.InsertError("FileListItemAdapter -- PlayListsSource", "PlayListsSource Const.", ex.Message + "---" + ex.InnerException);
+                    DataLogic.InsertError("FileListItemAdapter -- PlayListsSource", "PlayListsSource Const.", ex.Message + "---" + ex.InnerException);
                 }
             }
 
@@ -338,7 +338,7 @@ namespace me.lanrovia.tether.SDCardStorage
                 catch (System.Exception ex)
                 {
                     Xamarin.Insights.Report(ex);
-                    me.lanrovia.tether.DB.DataLogic.InsertError("FileListItemAdapter -- PlayListsSource", "GetView", ex.Message + "---" + ex.InnerException);
+                    DataLogic.InsertError("FileListItemAdapter -- PlayListsSource", "GetView", ex.Message + "---" + ex.InnerException);
                     return null;
                 }
             }
@@ -376,7 +376,7 @@ namespace me.lanrovia.tether.SDCardStorage
                     catch (System.Exception ex)
                     {
                         Xamarin.Insights.Report(ex);
-                        me.lanrovia.tether.DB.DataLogic.InsertError("FileListItemAdapter -- vwOnClick", "OnClick", ex.Message + "---" + ex.InnerException);
+                        DataLogic.InsertError("FileListItemAdapter -- vwOnClick", "OnClick", ex.Message + "---" + ex.InnerException);
                     }
                 }
             }
@@ -425,7 +425,7 @@ namespace me.lanrovia.tether.SDCardStorage
                 catch (System.Exception ex)
                 {
                     Xamarin.Insights.Report(ex);
-                    me.lanrovia.tether.DB.DataLogic.InsertError("FileListItemAdapter -- PlayOnCliclListner", "OnClick", ex.Message + "---" + ex.InnerException);
+                    DataLogic.InsertError("FileListItemAdapter -- PlayOnCliclListner", "OnClick", ex.Message + "---" + ex.InnerException);
                 }
             }
         }
@@ -457,7 +457,7 @@ namespace me.lanrovia.tether.SDCardStorage
             catch (System.Exception ex)
             {
                 Xamarin.Insights.Report(ex);
-                me.lanrovia.tether.DB.DataLogic.InsertError("FileListItemAdapter", "GetMimeType", ex.Message + "---" + ex.InnerException);
+                DataLogic.InsertError("FileListItemAdapter", "GetMimeType", ex.Message + "---" + ex.InnerException);
             }
             return mimeType;
         }

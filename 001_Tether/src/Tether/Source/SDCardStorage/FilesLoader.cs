@@ -128,7 +128,7 @@ namespace me.lanrovia.tether.SDCardStorage
             catch (System.Exception ex)
             {
                 Xamarin.Insights.Report(ex);
-                me.lanrovia.tether.DB.DataLogic.InsertError("FilesLoader", "DisplayFilesList", ex.Message + "---" + ex.InnerException);
+                DataLogic.InsertError("FilesLoader", "DisplayFilesList", ex.Message + "---" + ex.InnerException);
                 return null;
             }
         }

@@ -1,0 +1,11 @@
+// A row of the My Library lists (missing from the first commit): one folder or media file.
+namespace me.lanrovia.tether.SDCardStorage
+{
+    public class FileListItem
+    {
+        public string Name { get; set; }
+        public string Path { get; set; }
+        // "audio" or "video"
+        public string MimeType { get; set; }
+    }
+}

@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using Newtonsoft.Json.Linq;
+using me.lanrovia;
+using me.lanrovia.tether;
+using me.lanrovia.tether.DB.Tables;
+using Xunit;
+
+namespace Tether.Tests
+{
+    public class DataLayerTests
+    {
+        public DataLayerTests()
+        {
+            TestServer.NewDevice();
+        }
+
+        [Fact]
+        public void EmailSignUpThenTokenLogin()
+        {
+            string email = TestServer.NewEmail();
+            Assert.Equal(HttpStatusCode.OK, DataLogic.Register(email, "Secret#123").StatusCode);
+
+            TokenModel token = TestServer.Read<TokenModel>(DataLogic.Login(email, "Secret#123"));
+            Assert.False(string.IsNullOrEmpty(token.access_token));
+            Assert.True(token.userId > 0);
+
+            var wrong = DataLogic.Login(email, "not it");
+            Assert.Equal(HttpStatusCode.BadRequest, wrong.StatusCode);
+            var error = JObject.Parse(wrong.Content.ReadAsStringAsync().Result);
+            Assert.False(string.IsNullOrEmpty((string)error["error_description"]));
+
+            Assert.Equal(HttpStatusCode.BadRequest, DataLogic.Register(email, "Secret#123").StatusCode);
+        }
+
+        [Fact]
+        public void SocialSignUpThenLoginAndSystemPlaylists()
+        {
+            TestServer.SignInSocial();
+            clsStaticFunctions.db._PlayListDB.mapPlayList();
+
+            List<PlayLists> local = clsStaticFunctions.db._PlayListDB.SelectPlayLists();
+            Assert.Equal(new[] { "HISTORY", "MY LIBRARY", "PURCHASED", "SONG ID" }, local.Select(p => p.UserPlaylist_Name).OrderBy(n => n).ToArray());
+            Assert.All(local, p => Assert.False(p.UserPlaylist_UserCreated));
+            Assert.Empty(clsStaticFunctions.db._PlayListDB.SelectPlayListsUserCreated());
+        }
+
+        [Fact]
+        public void PlaylistAndSongsStayInStepWithServer()
+        {
+            TestServer.SignInSocial();
+            var playLists = clsStaticFunctions.db._PlayListDB;
+            playLists.mapPlayList();
+
+            playLists.InsertPlayList("Road");
+            PlayLists road = playLists.SelectPlayListsUserCreated().Single();
+            Assert.True(road.UserPlaylistExternalID > 0);
+            playLists.RenamePlayList(road.UserPlaylistLocalID, "Road Trip");
+            var server = TestServer.Read<List<TetherWebAPI_SelectUserPlaylist_Result>>(DataLogic.SelectUserPlaylist());
+            Assert.Equal("Road Trip", server.Single(p => p.UserPlaylist_ID == road.UserPlaylistExternalID).UserPlaylist_Name);
+            Assert.Equal("Road Trip", playLists.SelectPlayListByID(road.UserPlaylistLocalID).UserPlaylist_Name);
+
+            playLists.InsertPlayListItem(road.UserPlaylistLocalID, road.UserPlaylistExternalID, "First", "", "https://www.youtube.com/watch?v=aaa", "Album", "Artist", true, "img");
+            playLists.InsertPlayListItem(road.UserPlaylistLocalID, road.UserPlaylistExternalID, "Second", "", "https://www.youtube.com/watch?v=bbb", "Album", "Artist", true, "img");
+            playLists.InsertPlayListItem(road.UserPlaylistLocalID, road.UserPlaylistExternalID, "Second again", "", "https://www.youtube.com/watch?v=bbb", "Album", "Artist", true, "img");
+            AssertInStep(road.UserPlaylistExternalID, "Second", "First");
+
+            playLists.InsertPlayList("Gym");
+            PlayLists gym = playLists.SelectPlayListsUserCreated().Single(p => p.UserPlaylist_Name == "Gym");
+            PlayListItems first = playLists.SelectPlayListItems(road.UserPlaylistExternalID).Single(i => i.UPDetail_SongName == "First");
+            playLists.MoveItem(gym.UserPlaylistExternalID, first.UPDetail_LocalID);
+            AssertInStep(gym.UserPlaylistExternalID, "First");
+
+            PlayListItems second = playLists.SelectPlayListItems(road.UserPlaylistExternalID).Single();
+            playLists.DeletePlayListItem(second.UPDetail_LocalID);
+            AssertInStep(road.UserPlaylistExternalID);
+        }
+
+        static void AssertInStep(long externalPlaylistId, params string[] songs)
+        {
+            var local = clsStaticFunctions.db._PlayListDB.SelectPlayListItems(externalPlaylistId);
+            var server = TestServer.Read<List<TetherWebAPI_SelectUserPlaylistDetails_Result>>(DataLogic.SelectUserPlaylistDetails(externalPlaylistId))
+                .OrderBy(s => s.UPDetail_Order).ToList();
+            Assert.Equal(songs, local.Select(i => i.UPDetail_SongName).ToArray());
+            Assert.Equal(local.Select(i => i.UPDetail_ExternalID), server.Select(s => s.UPDetail_ID));
+            Assert.Equal(local.Select(i => i.UPDetail_Order), server.Select(s => s.UPDetail_Order));
+        }
+
+        [Fact]
+        public void TicketWithDetail()
+        {
+            TokenModel token = TestServer.SignInSocial();
+            var categories = TestServer.Read<List<TetherWebAPI_GetTicketsCategories_Result>>(DataLogic.GetTicketCategories());
+            var ticket = new TicketModel { Subject = "No sound", AppVersion = "8.0", Email = "x@tether.example", UserIp = "", CategoryId = categories[0].Category_ID };
+            var added = DataLogic.AddTicket(ticket);
+            int ticketId = System.Convert.ToInt32(System.Convert.ToDecimal(added.Content.ReadAsStringAsync().Result));
+            Assert.True(ticketId > 0);
+
+            Assert.Equal(HttpStatusCode.OK, DataLogic.AddTicketDetail(ticketId, "It stops after a minute").StatusCode);
+            var details = TestServer.Read<List<TetherWebAPI_GetTicketDetails_Result>>(DataLogic.GetTicketDetails(ticketId));
+            var detail = Assert.Single(details);
+            Assert.Equal("It stops after a minute", detail.UTD_MessageBody);
+            Assert.Equal(token.userId.ToString(), detail.UTD_Sender);
+            Assert.Equal(ticketId, TestServer.Read<TetherWebAPI_GetTicket_Result>(DataLogic.GetTicket()).UT_ID);
+        }
+
+        [Fact]
+        public void WrongTokenAnswered401()
+        {
+            TestServer.SignInSocial();
+            clsUserMetaData.strAccessToken = "not-a-token";
+            Assert.Equal(HttpStatusCode.Unauthorized, DataLogic.SelectUserPlaylist().StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, DataLogic.AddPlaylist("x").StatusCode);
+            clsUserMetaData.strAccessToken = null;
+            Assert.Equal(HttpStatusCode.Unauthorized, DataLogic.GetTicketCategories().StatusCode);
+        }
+    }
+}
