@@ -24,6 +24,8 @@ namespace AndroidStub
         // Hooks shared with the stand-ins and the tests.
         public static readonly List<string> Log = new List<string>();
         public static string[] Nearby { get; set; }
+        // Device settings that replace string resources (values/strings.xml), e.g. server_url for a test server's port.
+        public static readonly System.Collections.Generic.Dictionary<string, string> Settings = new System.Collections.Generic.Dictionary<string, string>();
         public static event Action MediaEnded;
         public static string DataFolder { get; private set; } = Path.GetFullPath("device-data");
         public static bool NetworkOn { get; set; } = true;
@@ -62,6 +64,8 @@ namespace AndroidStub
             foreach (var dir in new[] { personal, SdCard, Path.Combine(DataFolder, "prefs") }) Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("HOME", personal);
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", personal);
+            // The phone's network reaches only this machine: other hosts go to a closed local port and fail.
+            System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:9", true);
             lock (Log) Log.Clear();
             AppAssembly = app;
             uiThread = Environment.CurrentManagedThreadId;

@@ -75,6 +75,7 @@ namespace AndroidStub
                     if (kind == "string-array" || kind == "array") arrays[name] = e.Elements("item").Select(i => Unescape(i.Value)).ToArray();
                     else if (kind != null) values[kind + "/" + name] = kind == "string" ? Unescape(e.Value) : e.Value.Trim();
                 }
+            foreach (var setting in Device.Settings) values["string/" + setting.Key] = setting.Value;
         }
 
         static void LoadManifest(string path)

@@ -1,0 +1,53 @@
+using AndroidStub;
+using me.lanrovia.tether;
+using Xunit;
+
+namespace Tether.Tests
+{
+    // The app on the device, against the replacement server, as a new user would use it.
+    public class AppStartTests
+    {
+        public static string StartApp(string folder)
+        {
+            Device.Settings["server_url"] = TestServer.Url;
+            Device.Settings["metadata_url"] = TestServer.Url;
+            Device.Start(typeof(MainActivity).Assembly, folder);
+            return Device.Top.GetType().Name;
+        }
+
+        public static void SignIn(string folder)
+        {
+            Assert.Equal("MainActivity", StartApp(folder));
+            Device.Run("tap btnFacebookLogin");
+            Assert.Equal("EditProfile", Device.Top.GetType().Name);
+            Device.Run("tap btnSurvey");
+            Assert.Equal("Home", Device.Top.GetType().Name);
+        }
+
+        [Fact]
+        public void SignInReachesHomeAndNextStartGoesStraightHome()
+        {
+            string folder = TestServer.NewFolder();
+            SignIn(folder);
+            Device.Run("tap btnmenu");
+            Assert.Contains("@txtName \"Test User\"", Device.Run("screen"));
+            Device.Stop();
+
+            Assert.Equal("Home", StartApp(folder));
+            Device.Stop();
+        }
+
+        [Fact]
+        public void FlyoutRowOpensItsScreen()
+        {
+            SignIn(TestServer.NewFolder());
+            Device.Run("tap btnmenu");
+            Device.Run("tap flyout_charts");
+            Assert.Equal("Charts", Device.Top.GetType().Name);
+            Assert.Contains("Top Charts", Device.Run("screen"));
+            Device.Run("back");
+            Assert.Equal("Home", Device.Top.GetType().Name);
+            Device.Stop();
+        }
+    }
+}
