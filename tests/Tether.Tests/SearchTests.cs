@@ -1,0 +1,100 @@
+using AndroidStub;
+using Xunit;
+
+namespace Tether.Tests
+{
+    // Home's search into SlidingPager's YouTube, OnRadio and Dozzan lists, on the device.
+    public class SearchTests
+    {
+        static string Search(string keyword)
+        {
+            AppStartTests.SignIn(TestServer.NewFolder());
+            Device.Run("log");
+            Device.Run("type txtsearch " + keyword);
+            Device.Run("tap btnSearch");
+            return Device.Run("screen");
+        }
+
+        [Fact]
+        public void KeywordListsTheSongInEachSource()
+        {
+            string youTube = Search("Nour");
+            Assert.StartsWith("SlidingPager", youTube);
+            Assert.Contains("@lstYouTubeSearch (1 rows)", youTube);
+            Assert.Contains("\"Amr Diab - Nour El Ain\"", youTube);
+            Device.Run("tap tabOnRadio");
+            Assert.Contains("@txtSearchName \"Nour El Ain\"", Device.Run("screen"));
+            Device.Run("tap tabDozzan");
+            Assert.Contains("@lstDozzanSearch (1 rows)", Device.Run("screen"));
+            Device.Stop();
+        }
+
+        [Fact]
+        public void RowAndPlayButtonOpenPlayer()
+        {
+            Search("Nour");
+            Device.Run("row lstYouTubeSearch 0");
+            Assert.Equal("Player", Device.Top.GetType().Name);
+            Assert.Contains("youtube: playing TtSong00002", Device.Run("log"));
+            Device.Run("back");
+            Device.Run("tap tabOnRadio");
+            Device.Run("row lstSoundCloudSearch 0 imgBtnSoundCloudAddPlaylist");
+            Assert.Equal("Player", Device.Top.GetType().Name);
+            Assert.Contains("@player_SongName \"Nour El Ain\"", Device.Run("screen"));
+            Assert.Contains("youtube: playing TtSong00002", Device.Run("log"));
+            Device.Stop();
+        }
+
+        [Fact]
+        public void AddToNewPlaylistThenMusicWallShowsIt()
+        {
+            Search("Nour");
+            Device.Run("row lstYouTubeSearch 0 btnSongMenu");
+            Device.Run("menu action_options_addto");
+            Device.Run("tap btnAddNewPlaylist");
+            Device.Run("type txtNewPlaylist Road");
+            Device.Run("tap btnSaveNewPlaylist");
+            Assert.Contains("@lblPlayList \"Road\"", Device.Run("screen"));
+            Device.Run("row lstPlayListNames 0");
+            Assert.Contains("alert: Added to playlist: Road", Device.Run("log"));
+            Device.Run("button OK");
+
+            Device.Run("back");
+            Device.Run("tap btnImgBottom");
+            Device.Run("row musicwall_gridMusicWallItems 4");
+            string items = Device.Run("screen");
+            Assert.Contains("@txtPageTitle \"Road\"", items);
+            Assert.Contains("\"Amr Diab - Nour El Ain\"", items);
+            Device.Stop();
+        }
+
+        [Fact]
+        public void ShareSendsTheChooser()
+        {
+            Search("Nour");
+            Device.Run("row lstYouTubeSearch 0 btnSongMenu");
+            Device.Run("menu action_options_share");
+            Assert.Contains("intent: chooser \"Share via\": android.intent.action.SEND type=text/plain subject=Amr Diab - Nour El Ain text=https://www.youtube.com/watch?v=TtSong00002", Device.Run("log"));
+            Device.Stop();
+        }
+
+        [Fact]
+        public void EmptyKeywordDoesNothingAndNoMatchShowsEmptyLists()
+        {
+            AppStartTests.SignIn(TestServer.NewFolder());
+            Device.Run("tap btnSearch");
+            Assert.Equal("Home", Device.Top.GetType().Name);
+
+            Device.Run("log");
+            Device.Run("type txtsearch qqqzzz");
+            Device.Run("ime txtsearch search");
+            Assert.Contains("@lstYouTubeSearch (0 rows)", Device.Run("screen"));
+            Device.Run("tap tabOnRadio");
+            Assert.Contains("@lstSoundCloudSearch (0 rows)", Device.Run("screen"));
+            Device.Run("tap tabDozzan");
+            Assert.Contains("@lstDozzanSearch (0 rows)", Device.Run("screen"));
+            Assert.DoesNotContain("alert:", Device.Run("log"));
+            Device.Stop();
+        }
+    }
+}
