@@ -46,7 +46,7 @@ public class State
 }
 
 // Seed data (seed.json): one node shape serves channels, charts, archives, events and their contents, categories.
-public class CatalogueSong { public int Id; public string Title, Artist, Album, VideoId, TitleAr, ArtistAr, Cover; }
+public class CatalogueSong { public int Id; public string Title, Artist, Album, VideoId, Preview, TitleAr, ArtistAr, Cover; } // no VideoId: a preview stream only
 public class YouTubePlaylist { public string Id, Title, Cover; public List<int> Songs = new(); }
 public class Node
 {

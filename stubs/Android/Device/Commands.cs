@@ -21,7 +21,7 @@ namespace AndroidStub
         public const string Help =
             "screen | tap ID | type ID TEXT | row LIST N [CHILD] | longtap LIST N | longtap ID | drag LIST FROM TO | check ID | " +
             "pick SPINNER N | seek ID N | ime ID search|done|go|send|next | menu ITEM | button TEXT | back | wait SECONDS | log | " +
-            "push KEY=VALUE ... | notification [N] | ended | network on|off | nearby ARTIST | SONG | ALBUM | COVER-URL | quit";
+            "push KEY=VALUE ... | notification [N] | ended | rotate | network on|off | nearby ARTIST | SONG | ALBUM | COVER-URL | quit";
 
         // Runs one command, then the UI queue and background work until idle; returns what it prints.
         public static string Run(string commandLine)
@@ -69,6 +69,7 @@ namespace AndroidStub
                 case "push": return Push(rest);
                 case "notification": return OpenNotification(args);
                 case "ended": RaiseMediaEnded(); return "";
+                case "rotate": return Rotate();
                 case "network": return Network(args);
                 case "nearby": return SetNearby(rest);
                 case "quit": KillApp(); return "";
@@ -392,8 +393,8 @@ namespace AndroidStub
         static void Print(StringBuilder sb, View view, int depth)
         {
             if (view.Visibility != ViewStates.Visible) return;
-            bool worthALine = view.Id != View.NoId && Res.IdName(view.Id) != null || (view is TextView t && t.Text.Length > 0)
-                || view is ImageView iv && iv.Source != null && !iv.Source.StartsWith("@") || view is AdapterView;
+            bool worthALine = Id(view.Id).Length > 0 || (view is TextView t && t.Text.Length > 0)
+                || view is ImageView iv && ShowsSource(iv) || view is AdapterView;
             if (worthALine)
             {
                 sb.Append(' ', depth * 2).Append(Describe(view)).Append('\n');
@@ -413,7 +414,20 @@ namespace AndroidStub
                 foreach (var child in g.ChildList.ToList()) Print(sb, child, depth);
         }
 
-        static string Id(int id) => Res.IdName(id) is string name ? "@" + name : "";
+        static string Id(int id) => Res.IdName(id) is string name ? "@" + name : id > 0 && id < 0x01000000 ? "#" + id : "";
+
+        // An image given its id in code (the player's song strip) shows its picture even when it is a resource.
+        static bool ShowsSource(ImageView iv) => iv.Source != null && (!iv.Source.StartsWith("@") || Id(iv.Id).StartsWith("#"));
+
+        // The phone turns between portrait and landscape; an activity that handles the change itself hears it.
+        static string Rotate()
+        {
+            var config = Res.Resources.Configuration;
+            config.Orientation = config.Orientation == Android.Content.Res.Orientation.Landscape ? Android.Content.Res.Orientation.Portrait : Android.Content.Res.Orientation.Landscape;
+            var attribute = Top?.GetType().GetCustomAttribute<ActivityAttribute>();
+            if (attribute != null && attribute.ConfigurationChanges.HasFlag(Android.Content.PM.ConfigChanges.Orientation)) Top.OnConfigurationChanged(config);
+            return config.Orientation.ToString().ToLowerInvariant();
+        }
 
         // Type @id "text" and what else a reader needs: hint, checked, disabled, image, progress, rows.
         static string Describe(View view)
@@ -426,7 +440,7 @@ namespace AndroidStub
                 else if (!string.IsNullOrEmpty(t.Hint)) parts.Add("hint=\"" + t.Hint + "\"");
             }
             if (view is CompoundButton c) parts.Add(c.Checked ? "[x]" : "[ ]");
-            if (view is ImageView iv && iv.Source != null && !iv.Source.StartsWith("@")) parts.Add("src=" + iv.Source);
+            if (view is ImageView iv && ShowsSource(iv)) parts.Add("src=" + iv.Source);
             if (view is SeekBar s) parts.Add(s.Progress + "/" + s.Max);
             if (view is AbsSpinner sp) parts.Add("selected=" + sp.SelectedItemPosition);
             else if (view is AdapterView a) parts.Add("(" + a.Count + " rows)");

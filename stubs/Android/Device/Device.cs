@@ -421,7 +421,7 @@ namespace AndroidStub
         // The view with the @+id name: in the top dialog first, then the activity; a visible one before a hidden one.
         public static View FindView(string idName)
         {
-            int id = Res.Id("id", idName?.TrimStart('@'), false);
+            int id = idName != null && idName.StartsWith("#") && int.TryParse(idName.Substring(1), out int given) ? given : Res.Id("id", idName?.TrimStart('@'), false);
             if (id == 0) return null;
             var roots = ShownWindows().OfType<Dialog>().Reverse().Select(d => (View)d.Content).Concat(Roots(Top)).ToList();
             return roots.SelectMany(Shown).FirstOrDefault(v => v.Id == id)

@@ -465,6 +465,7 @@ namespace me.lanrovia.tether
 
         void LblNowPlaying_Click(object sender, EventArgs e)
         {
+            if (!bCurrentIsYoutube) return;
             string strWatchLink = lstSongs[iCurrentPlayingIndex].youtubeLink.Split('&')[0];
             string strID = strWatchLink.Split('=')[1];
 
@@ -1946,9 +1947,9 @@ namespace me.lanrovia.tether
         {
             try
             {
-                Song currentSong = lstSongs[iCurrentPlayingIndex];
+                Song currentSong = iCurrentPlayingIndex >= 0 && iCurrentPlayingIndex < lstSongs.Count ? lstSongs[iCurrentPlayingIndex] : null;
 
-                if (currentSong != null && iCurrentPlayingIndex >= 0 && iCurrentPlayingIndex <= lstSongs.Count)
+                if (currentSong != null && iCurrentPlayingIndex >= 0 && iCurrentPlayingIndex < lstSongs.Count)
                 {
                     if (currentSong.AllowShare)
                     {
@@ -2320,10 +2321,10 @@ namespace me.lanrovia.tether
                         youtube_fragment.Initialize(GetString(Resource.String.YoutubeAPI), this);
                     }
                 }
-                else if (bCurrentIsLocalVideo)
-                {
-                    iCurrentPosition = vidLocal.CurrentPosition;
-                }                
+            }
+            else if (bCurrentIsLocalVideo)
+            {
+                iCurrentPosition = vidLocal.CurrentPosition;
             }
             
             PauseSong();

@@ -186,6 +186,7 @@ namespace me.lanrovia.tether.Charts
 						playerIntent.PutExtra ("ChartLogo", item.ChartRouter_ImageURL);
 						playerIntent.PutExtra ("ChartID", item.ChartRouter_ID);
 						playerIntent.PutExtra ("TableName", item.ChartRouter_table);
+						playerIntent.PutExtra ("DisplayName", item.ChartRouter_DisplayName);
 						StartActivity (playerIntent);
 					}
 				}
