@@ -323,7 +323,7 @@ namespace me.lanrovia.tether.MusicWall
                         else if (arg.Item.ItemId == Resource.Id.menuCopy)
                         {
                             popup.Dismiss();
-                            bCopyTo = true;
+                            bCopyTo = true; bMoveTo = false;
                             if (main.IsFinishing == false)
                             {
                                 dialogChoosePlayList.Show();
@@ -337,7 +337,7 @@ namespace me.lanrovia.tether.MusicWall
                         else if (arg.Item.ItemId == Resource.Id.menuMove)
                         {
                             popup.Dismiss();
-                            bMoveTo = true;
+                            bMoveTo = true; bCopyTo = false;
                             if (main.IsFinishing == false)
                             {
                                 dialogChoosePlayList.Show();
@@ -369,7 +369,7 @@ namespace me.lanrovia.tether.MusicWall
                                     clsStaticFunctions.db._PlayListDB.DeletePlayListItem(item.UPDetail_LocalID);
                                 }
 
-                                lst = clsStaticFunctions.db._PlayListDB.SelectPlayListItems(main.iPlaylistID);
+                                lst = main.lst = clsStaticFunctions.db._PlayListDB.SelectPlayListItems(main.iPlaylistID);
                                 main.lstPlaylist.Adapter = new ItemsSource(main, lst);
                             });
                             builder.Create().Show();
@@ -470,7 +470,7 @@ namespace me.lanrovia.tether.MusicWall
                     clsStaticFunctions.db._PlayListDB.RenamePlayListItem(item);
 
                     iMusicWallItemId = 0;
-                    main.lstPlaylist.Adapter = new ItemsSource(main, lst);
+                    main.lstPlaylist.Adapter = new ItemsSource(main, main.lst = clsStaticFunctions.db._PlayListDB.SelectPlayListItems(main.iPlaylistID));
                     txtPlayListItemName.Text = "";
                     dialogPlayListEditing.Dismiss();
                 }
@@ -569,7 +569,7 @@ namespace me.lanrovia.tether.MusicWall
                     }
                     iMusicWallItemId = 0;
                     dialogChoosePlayList.Dismiss();
-                    main.lstPlaylist.Adapter = new ItemsSource(main, lst);
+                    main.lstPlaylist.Adapter = new ItemsSource(main, main.lst = clsStaticFunctions.db._PlayListDB.SelectPlayListItems(main.iPlaylistID));
                 }
                 catch (Exception exp)
                 {

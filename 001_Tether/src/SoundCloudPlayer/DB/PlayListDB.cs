@@ -997,9 +997,9 @@ namespace me.lanrovia.tether.DB
                     {
                         selected.UPDetail_Order = 0;
                         clsStaticFunctions.db.con.Update(selected);
-                        for (int i = 1; i < pli.Count; ++i)
+                        for (int i = 0; i < pli.Count; ++i)
                         {
-                            pli[i].UPDetail_Order = i;
+                            pli[i].UPDetail_Order = i + 1;
                             clsStaticFunctions.db.con.Update(pli[i]);
                         }
                     }
@@ -1054,9 +1054,9 @@ namespace me.lanrovia.tether.DB
                     {
                         selected.UPDetail_Order = 0;
                         clsStaticFunctions.db.con.Update(selected);
-                        for (int i = 1; i < pli.Count; ++i)
+                        for (int i = 0; i < pli.Count; ++i)
                         {
-                            pli[i].UPDetail_Order = i;
+                            pli[i].UPDetail_Order = i + 1;
                             clsStaticFunctions.db.con.Update(pli[i]);
                         }
 
@@ -1386,7 +1386,7 @@ namespace me.lanrovia.tether.DB
 
 
                 PlayListItems playItem = clsStaticFunctions.db.con.Get<PlayListItems>(iPlayListItemID);
-                int oldLocalPlaylistId = playItem.UPDetail_LocalID;
+                int oldLocalPlaylistId = (int)playItem.UserPlaylistExternaID;
 
                 var playListItemsOrder = from PlayListItem in clsStaticFunctions.db.con.Table<PlayListItems>()
                                          where PlayListItem.UserPlaylistExternaID == iNewPlayListExternalID

@@ -242,7 +242,7 @@ namespace me.lanrovia.tether.MusicWall
                     return false;
                 }
 
-                if (!clsStaticFunctions.db._PlayListDB.CheckPlayListNameExist(iPlayListID, txtPlayListName.Text))
+                if (!clsStaticFunctions.db._PlayListDB.CheckPlayListNameExist(bCopy ? 0 : iPlayListID, txtPlayListName.Text))
                 {
                     Toast.MakeText(Application.Context, "Playlist Name Already Exist", ToastLength.Short).Show();
                     return false;
