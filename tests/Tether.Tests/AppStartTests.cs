@@ -15,8 +15,9 @@ namespace Tether.Tests
             return Device.Top.GetType().Name;
         }
 
-        public static void SignIn(string folder)
+        public static void SignIn(string folder, string[] facebookAccount = null)
         {
+            Device.FacebookAccount = facebookAccount ?? Device.DefaultFacebookAccount;
             Assert.Equal("MainActivity", StartApp(folder));
             Device.Run("tap btnFacebookLogin");
             Assert.Equal("EditProfile", Device.Top.GetType().Name);

@@ -7,17 +7,19 @@ namespace Tether.Tests
     // Player, opened from each screen that plays a list, on the device.
     public class PlayerTests
     {
-        // A user's second start, when the media channels have been loaded.
-        static void SignInWithMusicFiles()
+        // A new user of their own (a Facebook account and a server user) with two songs in the SD card's Music folder,
+        // at the second start, when the media channels have been loaded.
+        public static string SignInWithMusicFiles()
         {
             string folder = TestServer.NewFolder();
             Directory.CreateDirectory(Path.Combine(folder, "sdcard", "Music"));
             File.WriteAllBytes(Path.Combine(folder, "sdcard", "Music", "song_a.mp3"), new byte[100]);
             File.WriteAllBytes(Path.Combine(folder, "sdcard", "Music", "song_b.mp3"), new byte[100]);
-            AppStartTests.SignIn(folder);
+            AppStartTests.SignIn(folder, new[] { Path.GetFileName(folder), Path.GetFileName(folder) + "@tether.example", "Test User", "male", "01/15/1990" });
             Device.Stop();
             Assert.Equal("Home", AppStartTests.StartApp(folder));
             Device.Run("log");
+            return folder;
         }
 
         [Theory]
