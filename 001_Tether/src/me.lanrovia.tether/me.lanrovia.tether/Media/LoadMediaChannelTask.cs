@@ -67,7 +67,7 @@ namespace me.lanrovia.tether.Media
                 }
 
                 //حذف کانال های بانک داده محلی در صورتی که در لیست دریافتی نباشند
-                for (int i = 0; i < lChannels.Count; i++)
+                for (int i = 0; response.StatusCode == System.Net.HttpStatusCode.OK && i < lChannels.Count; i++)
                 {
                     bool isExist = false;
                     for (int j = 0; j < channelsServer.Count; j++)
