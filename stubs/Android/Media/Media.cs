@@ -58,7 +58,7 @@ namespace Android.Media
         public void Pause() => clock.Pause();
         public void Stop() => clock.Stop();
         public void SeekTo(int msec) => clock.SeekTo(msec);
-        public void Reset() { clock.Stop(); source = null; prepared = false; }
+        public void Reset() { if (clock.IsPlaying) Device.AddLog("media: stopped " + source); clock.Stop(); source = null; prepared = false; }
         public void Release() => Reset();
         public void SetVolume(float leftVolume, float rightVolume) { }
         public bool Looping { get; set; }
