@@ -44,6 +44,11 @@ namespace me.lanrovia.tether
                 clsStaticFunctions.GetPhoneInfo(this);
                 GetCountry();
 
+                //GracenoteResult records its Java class name for SongIdSearch, then finishes.
+                Intent intentGracenoteResult = new Intent(this, typeof(GracenoteResult));
+                intentGracenoteResult.PutExtra("StartedFromSplash", true);
+                StartActivity(intentGracenoteResult);
+
                 UserInfo user = clsStaticFunctions.db._UserInfoDB.GetUserInfoNewID();
                 if (user != null)
                 {
