@@ -282,7 +282,7 @@ namespace me.lanrovia.tether
 			public const int settings_change_password = 0x7f08010e;
 			public const int settings_du_billing = 0x7f080110;
 			public const int settings_feedback = 0x7f080111;
-			public const int settings_my_feedback = 0x7f080112;
+			public const int settings_logout = 0x7f080112;
 			public const int settings_profile = 0x7f08010d;
 			public const int settings_subscription = 0x7f08010f;
 			public const int share = 0x7f08001a;

@@ -50,7 +50,8 @@ namespace me.lanrovia.tether
                 StartActivity(intentGracenoteResult);
 
                 UserInfo user = clsStaticFunctions.db._UserInfoDB.GetUserInfoNewID();
-                if (user != null)
+                //A user who logged out (Status 0) signs in again.
+                if (user != null && user.Status == 1)
                 {
                     clsUserMetaData.iLocalUserID = user.idLocalUser;
                     clsUserMetaData.iServerUserID = user.ServerUserID;

@@ -1,5 +1,6 @@
 using System;
 using Android.App;
+using Android.Content;
 using Android.OS;
 using Android.Widget;
 using Xamarin.InAppBilling;
@@ -7,7 +8,7 @@ using Xamarin.InAppBilling;
 namespace me.lanrovia.tether.Billing
 {
     //Google Play in-app billing. "Type": "CheckBilling" (does the device own the subscription already?),
-    //"FirstBillingTetherSub" (buy the subscription), "FirstBillingArchiveContent" (buy one archive song, clsStaticFunctions.mContent).
+    //"FirstBillingTetherSub" (buy the subscription; a purchase shows SubscriptionInfoApplied), "FirstBillingArchiveContent" (buy one archive song, clsStaticFunctions.mContent).
     //Result.Ok and clsStaticFunctions.bBillingflag = true only when the product is owned.
     [Activity(Label = "Billing")]
     public class Billing : Activity
@@ -31,6 +32,10 @@ namespace me.lanrovia.tether.Billing
                         break;
                     case "FirstBillingTetherSub":
                         bPurchased = serviceConnection.BuyProduct(strTetherSubProductID);
+                        if (bPurchased)
+                        {
+                            StartActivity(new Intent(this, typeof(SubscriptionInfoApplied)));
+                        }
                         break;
                     case "FirstBillingArchiveContent":
                         bPurchased = serviceConnection.BuyProduct(strArchiveContentProductID);

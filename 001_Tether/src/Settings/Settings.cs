@@ -4,6 +4,10 @@ using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Widget;
+using System.Net;
+using System.Net.Http;
+using me.lanrovia.tether.Notifications;
+using Tether;
 
 namespace me.lanrovia.tether.Settings
 {
@@ -39,11 +43,25 @@ namespace me.lanrovia.tether.Settings
                 };
                 FindViewById<TextView>(Resource.Id.settings_feedback).Click += delegate
                 {
-                    StartActivity(new Intent(this, typeof(Feedback.Feedback)));
+                    //An open ticket goes on in FeedbackReply, which loads it itself; otherwise a new one is written.
+                    HttpResponseMessage response = DataLogic.GetTicket();
+                    bool bOpenTicket = response != null && response.StatusCode == HttpStatusCode.OK;
+                    StartActivity(new Intent(this, bOpenTicket ? typeof(Feedback.FeedbackReply) : typeof(Feedback.Feedback)));
                 };
-                FindViewById<TextView>(Resource.Id.settings_my_feedback).Click += delegate
+                FindViewById<TextView>(Resource.Id.settings_logout).Click += delegate
                 {
-                    StartActivity(new Intent(this, typeof(Feedback.FeedbackReply)));
+                    //The user's topics are unsubscribed, the local user is signed out, and the app goes back to sign-in.
+                    foreach (Topics topic in clsStaticFunctions.db._NotificationDB.SelectTopics())
+                    {
+                        Intent intentUnRegistration = new Intent(this, typeof(UnRegistrationIntentService));
+                        intentUnRegistration.PutExtra("topicname", topic.Name);
+                        StartService(intentUnRegistration);
+                        clsStaticFunctions.db._NotificationDB.DeleteTopic(topic.Id);
+                    }
+                    clsStaticFunctions.db._UserInfoDB.UpdateUserStatus(clsUserMetaData.iLocalUserID, 0);
+                    Intent intentSignIn = new Intent(this, typeof(MainActivity));
+                    clsStaticFunctions.DisableBackToLoginActivity(intentSignIn);
+                    StartActivity(intentSignIn);
                 };
             }
             catch (Exception ex)

@@ -20,7 +20,7 @@ namespace AndroidStub
     {
         public const string Help =
             "screen | tap ID | type ID TEXT | row LIST N [CHILD] | longtap LIST N | longtap ID | drag LIST FROM TO | check ID | " +
-            "pick SPINNER N | seek ID N | ime ID search|done|go|send|next | menu ITEM | button TEXT | back | wait SECONDS | log | " +
+            "pick SPINNER N | date YYYY-MM-DD | seek ID N | ime ID search|done|go|send|next | menu ITEM | button TEXT | back | wait SECONDS | log | " +
             "push KEY=VALUE ... | notification [N] | ended | rotate | network on|off | nearby ARTIST | SONG | ALBUM | COVER-URL | quit";
 
         // Runs one command, then the UI queue and background work until idle; returns what it prints.
@@ -59,6 +59,7 @@ namespace AndroidStub
                 case "drag": return Drag(args);
                 case "check": return WithView(args, 1, v => v is CompoundButton ? Tap(v) : "not a check box: @" + args[0]);
                 case "pick": return Pick(args);
+                case "date": return SetDate(args);
                 case "seek": return Seek(args);
                 case "ime": return Ime(args);
                 case "menu": return Menu(args);
@@ -198,6 +199,15 @@ namespace AndroidStub
             if (list == null) return error;
             if (n < 0 || n >= list.Count) return "no item " + n + " in @" + args[0] + " (" + list.Count + " items)";
             list.SetSelection(n);
+            return "";
+        }
+
+        // Turns the shown date picker's wheels; its OK button then reports the date.
+        static string SetDate(string[] args)
+        {
+            if (args.Length < 1 || !DateTime.TryParseExact(args[0], "yyyy-MM-dd", null, System.Globalization.DateTimeStyles.None, out DateTime date)) return "usage: date YYYY-MM-DD";
+            if (!(TopWindow is DatePickerDialog picker)) return "no date picker is shown";
+            picker.UpdateDate(date.Year, date.Month - 1, date.Day);
             return "";
         }
 

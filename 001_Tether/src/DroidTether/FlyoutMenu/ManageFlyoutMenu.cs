@@ -133,6 +133,7 @@ namespace me.lanrovia.tether.FlyoutMenu
                 try
                 {
                     Intent intent = new Intent(context, typeof(EditProfile.EditProfile));
+                    intent.PutExtra("Type", "Normal");
                     context.StartActivity(intent);
                 }
                 catch (Exception ex)
