@@ -21,7 +21,7 @@ namespace AndroidStub
         public const string Help =
             "screen | tap ID | type ID TEXT | row LIST N [CHILD] | longtap LIST N | longtap ID | drag LIST FROM TO | check ID | " +
             "pick SPINNER N | date YYYY-MM-DD | seek ID N | ime ID search|done|go|send|next | menu ITEM | button TEXT | back | wait SECONDS | log | " +
-            "push KEY=VALUE ... | notification [N] | ended | rotate | network on|off | nearby ARTIST | SONG | ALBUM | COVER-URL | quit";
+            "push KEY=VALUE ... | token | notification [N] | ended | rotate | network on|off | nearby ARTIST | SONG | ALBUM | COVER-URL | quit";
 
         // Runs one command, then the UI queue and background work until idle; returns what it prints.
         public static string Run(string commandLine)
@@ -68,6 +68,7 @@ namespace AndroidStub
                 case "wait": return Wait(args);
                 case "log": return TakeLog();
                 case "push": return Push(rest);
+                case "token": return RefreshToken();
                 case "notification": return OpenNotification(args);
                 case "ended": RaiseMediaEnded(); return "";
                 case "rotate": return Rotate();
@@ -321,6 +322,21 @@ namespace AndroidStub
             {
                 try { service.OnCreate(); method.Invoke(service, new object[] { from, data }); }
                 catch (Exception ex) { Crash(type.Name + ".OnMessageReceived", ex); }
+            }));
+            return "";
+        }
+
+        // The GCM registration token changes: the app's InstanceIDListenerService hears it.
+        static string RefreshToken()
+        {
+            var type = AppTypes().FirstOrDefault(t => !t.IsAbstract && Derives(t, "InstanceIDListenerService"));
+            if (type == null) return "the app has no InstanceIDListenerService";
+            Android.Gms.Gcm.Iid.InstanceID.Generation++;
+            var service = (Android.Gms.Gcm.Iid.InstanceIDListenerService)Activator.CreateInstance(type, true);
+            Track(System.Threading.Tasks.Task.Run(() =>
+            {
+                try { service.OnCreate(); service.OnTokenRefresh(); }
+                catch (Exception ex) { Crash(type.Name + ".OnTokenRefresh", ex); }
             }));
             return "";
         }

@@ -76,17 +76,18 @@ namespace Android.Gms.Gcm
 
 namespace Android.Gms.Gcm.Iid
 {
-    // Hands out one stable fake registration token per sender.
+    // Hands out one stable fake registration token per sender, a new one after the device's "token" command.
     public class InstanceID : Java.Lang.Object
     {
         public static readonly List<string> Tokens = new List<string>();
         static readonly InstanceID instance = new InstanceID();
+        internal static int Generation;
 
         public static InstanceID GetInstance(Context context) => instance;
 
         public string GetToken(string authorizedEntity, string scope, Bundle extras)
         {
-            string token = "device-token-" + authorizedEntity + "-" + scope;
+            string token = "device-token-" + authorizedEntity + "-" + scope + (Generation == 0 ? "" : "-" + Generation);
             lock (Tokens) { if (!Tokens.Contains(token)) { Tokens.Add(token); Device.AddLog("gcm: token " + token); } }
             return token;
         }
