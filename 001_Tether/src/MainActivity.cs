@@ -44,10 +44,13 @@ namespace me.lanrovia.tether
                 clsStaticFunctions.GetPhoneInfo(this);
                 GetCountry();
 
-                //GracenoteResult records its Java class name for SongIdSearch, then finishes.
-                Intent intentGracenoteResult = new Intent(this, typeof(GracenoteResult));
-                intentGracenoteResult.PutExtra("StartedFromSplash", true);
-                StartActivity(intentGracenoteResult);
+                //GracenoteResult records its Java class name for SongIdSearch, then finishes; once a process.
+                if (clsStaticFunctions.strGracenoteResultClassName == null)
+                {
+                    Intent intentGracenoteResult = new Intent(this, typeof(GracenoteResult));
+                    intentGracenoteResult.PutExtra("StartedFromSplash", true);
+                    StartActivity(intentGracenoteResult);
+                }
 
                 UserInfo user = clsStaticFunctions.db._UserInfoDB.GetUserInfoNewID();
                 //A user who logged out (Status 0) signs in again.

@@ -303,8 +303,6 @@ namespace AndroidStub
         // A GCM message: the app's GcmListenerService subclass hears it on a worker, as on a phone.
         static string Push(string rest)
         {
-            var type = AppTypes().FirstOrDefault(t => !t.IsAbstract && Derives(t, "GcmListenerService"));
-            if (type == null) return "the app has no GcmListenerService";
             var data = new Bundle();
             string from = "/topics/global";
             var keys = Regex.Matches(rest, @"(?:^|\s)([A-Za-z_][\w.]*)=").Cast<Match>().ToList();
@@ -316,27 +314,31 @@ namespace AndroidStub
                 if (value.Length >= 2 && value[0] == '"' && value[value.Length - 1] == '"') value = value.Substring(1, value.Length - 2);
                 if (keys[i].Groups[1].Value == "from") from = value; else data.PutString(keys[i].Groups[1].Value, value);
             }
-            var method = type.GetMethod("OnMessageReceived", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(string), typeof(Bundle) }, null);
-            var service = (Service)Activator.CreateInstance(type, true);
-            Track(System.Threading.Tasks.Task.Run(() =>
-            {
-                try { service.OnCreate(); method.Invoke(service, new object[] { from, data }); }
-                catch (Exception ex) { Crash(type.Name + ".OnMessageReceived", ex); }
-            }));
-            return "";
+            return RunAppService("GcmListenerService", "OnMessageReceived", service => service.GetType()
+                .GetMethod("OnMessageReceived", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(string), typeof(Bundle) }, null)
+                .Invoke(service, new object[] { from, data }));
         }
 
         // The GCM registration token changes: the app's InstanceIDListenerService hears it.
         static string RefreshToken()
         {
-            var type = AppTypes().FirstOrDefault(t => !t.IsAbstract && Derives(t, "InstanceIDListenerService"));
-            if (type == null) return "the app has no InstanceIDListenerService";
-            Android.Gms.Gcm.Iid.InstanceID.Generation++;
-            var service = (Android.Gms.Gcm.Iid.InstanceIDListenerService)Activator.CreateInstance(type, true);
+            return RunAppService("InstanceIDListenerService", "OnTokenRefresh", service =>
+            {
+                Android.Gms.Gcm.Iid.InstanceID.Generation++;
+                ((Android.Gms.Gcm.Iid.InstanceIDListenerService)service).OnTokenRefresh();
+            });
+        }
+
+        // Creates the app's service of that kind and calls it on a worker the device waits for, as the system would.
+        static string RunAppService(string baseName, string callback, Action<Service> call)
+        {
+            var type = AppTypes().FirstOrDefault(t => !t.IsAbstract && Derives(t, baseName));
+            if (type == null) return "the app has no " + baseName;
+            var service = (Service)Activator.CreateInstance(type, true);
             Track(System.Threading.Tasks.Task.Run(() =>
             {
-                try { service.OnCreate(); service.OnTokenRefresh(); }
-                catch (Exception ex) { Crash(type.Name + ".OnTokenRefresh", ex); }
+                try { service.OnCreate(); call(service); }
+                catch (Exception ex) { Crash(type.Name + "." + callback, ex); }
             }));
             return "";
         }

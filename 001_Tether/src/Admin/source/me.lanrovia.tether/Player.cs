@@ -1947,7 +1947,7 @@ namespace me.lanrovia.tether
         {
             try
             {
-                Song currentSong = iCurrentPlayingIndex >= 0 && iCurrentPlayingIndex < lstSongs.Count ? lstSongs[iCurrentPlayingIndex] : null;
+                Song currentSong = lstSongs.ElementAtOrDefault(iCurrentPlayingIndex);
 
                 if (currentSong != null && iCurrentPlayingIndex >= 0 && iCurrentPlayingIndex < lstSongs.Count)
                 {
