@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using Android.App;
@@ -52,9 +53,9 @@ namespace me.lanrovia.tether
                     StartActivity(intentGracenoteResult);
                 }
 
-                UserInfo user = clsStaticFunctions.db._UserInfoDB.GetUserInfoNewID();
-                //A user who logged out (Status 0) signs in again.
-                if (user != null && user.Status == 1)
+                //The signed-in user (Status 1); one who logged out signs in again.
+                UserInfo user = clsStaticFunctions.db.con.Table<UserInfo>().Where(u => u.Status == 1).OrderByDescending(u => u.idLocalUser).FirstOrDefault();
+                if (user != null)
                 {
                     clsUserMetaData.iLocalUserID = user.idLocalUser;
                     clsUserMetaData.iServerUserID = user.ServerUserID;

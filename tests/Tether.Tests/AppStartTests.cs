@@ -1,3 +1,4 @@
+using System.IO;
 using AndroidStub;
 using me.lanrovia.tether;
 using Xunit;
@@ -35,6 +36,18 @@ namespace Tether.Tests
             Device.Stop();
 
             Assert.Equal("Home", StartApp(folder));
+            Device.Stop();
+        }
+
+        [Fact]
+        public void FirstSignInListsTheMediaChannels()
+        {
+            string folder = TestServer.NewFolder();
+            SignIn(folder, new[] { Path.GetFileName(folder), Path.GetFileName(folder) + "@tether.example", "New User", "male", "01/15/1990" });
+            Device.Run("tap btnLeftTopCircle");
+            Assert.Contains("@gridViewMedia (3 rows)", Device.Run("screen"));
+            Device.Run("row gridViewMedia 0");
+            Assert.Contains("youtube: playing TtSong00001", Device.Run("log"));
             Device.Stop();
         }
 

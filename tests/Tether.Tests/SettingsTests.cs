@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -45,6 +47,41 @@ namespace Tether.Tests
             AppStartTests.SignIn(TestServer.NewFolder(), Device.FacebookAccount);
             Device.Run("tap btnmenu");
             Assert.Contains("@txtName \"Ann Smith\"", Device.Run("screen"));
+            Device.Stop();
+        }
+
+        static DateTime? ServerBirthDate()
+        {
+            return TestServer.Read<TetherWebAPI_GetUserDetails_Result>(DataLogic.GetUserProfile(2)).User_BirthDate;
+        }
+
+        [Fact]
+        public void BirthdayKeepsItsDateAndTheNextStartTakesTheSignedInUser()
+        {
+            string folder = TestServer.NewFolder();
+            string[] ann = { Path.GetFileName(folder), Path.GetFileName(folder) + "@tether.example", "Ann", "female", "01/05/1992" };
+            AppStartTests.SignIn(folder, ann);
+            Assert.Equal(new DateTime(1992, 1, 5), ServerBirthDate());
+            OpenSettings("settings_profile");
+            Device.Run("tap dateProfileBirthday");
+            Device.Run("date 1988-07-21");
+            Device.Run("button OK");
+            Device.Run("tap btnSurvey");
+            OpenSettings("settings_profile");
+            Device.Run("tap btnSurvey");
+            Assert.Equal(new DateTime(1988, 7, 21), ServerBirthDate());
+            OpenSettings("settings_logout");
+            Device.Stop();
+
+            AppStartTests.SignIn(folder, new[] { "b" + ann[0], "b" + ann[1], "Bob", "male", "02/02/1985" });
+            OpenSettings("settings_logout");
+            Device.Stop();
+            AppStartTests.SignIn(folder, ann);
+            Device.Stop();
+            Assert.Equal("Home", AppStartTests.StartApp(folder));
+            Device.Run("tap btnmenu");
+            Device.Run("tap img_flyout_profile_pic");
+            Assert.Contains("@dateProfileBirthday \"Thursday, 21 July 1988\"", Device.Run("screen"));
             Device.Stop();
         }
 

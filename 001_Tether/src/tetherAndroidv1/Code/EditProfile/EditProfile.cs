@@ -133,7 +133,7 @@ namespace me.lanrovia.tether.EditProfile
                         }
                         if (user.BirthDate != "")
                         {
-                            txtProfileBirthday.Text = Convert.ToDateTime(user.BirthDate).ToString("dd/MM/yyyy");
+                            txtProfileBirthday.Text = Convert.ToDateTime(user.BirthDate).ToLongDateString();
                         }
                         if (user.Photo == "" || user.Photo == null)
                         {
@@ -182,7 +182,7 @@ namespace me.lanrovia.tether.EditProfile
                             }
                             if (fbuser.Birthday != null)
                             {
-                                txtProfileBirthday.Text = fbuser.Birthday.Value.ToString("dd MM yyyy");
+                                txtProfileBirthday.Text = fbuser.Birthday.Value.ToLongDateString();
                             }
                             string _ImageUrl = "http://graph.facebook.com/" + fbuser.SocialID + "/picture?type=large";
                             string PhotoName = clsStaticFunctions.RemoveBetween(_ImageUrl);
@@ -413,6 +413,7 @@ namespace me.lanrovia.tether.EditProfile
                                     GcmRegistration();
 
                                     clsStaticFunctions.db._PlayListDB.mapPlayList();
+                                    new Media.LoadMediaChannelTask().Execute();
 
                                     Intent intent = new Intent(Application.Context, typeof(Home.Home));
                                     clsStaticFunctions.DisableBackToLoginActivity(intent);
@@ -466,6 +467,7 @@ namespace me.lanrovia.tether.EditProfile
                                             GcmRegistration();
 
                                             clsStaticFunctions.db._PlayListDB.mapPlayList();
+                                            new Media.LoadMediaChannelTask().Execute();
                                             Intent intent = new Intent(Application.Context, typeof(Home.Home));
                                             clsStaticFunctions.DisableBackToLoginActivity(intent);
                                             Application.Context.StartActivity(intent);
