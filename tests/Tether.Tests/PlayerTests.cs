@@ -65,23 +65,24 @@ namespace Tether.Tests
         }
 
         [Fact]
-        public void PlayedSongsGoToHistoryButNotWhenPlayedFromHistory()
+        public void PlayedSongsGoToHistoryAndEachRowPlaysItsOwn()
         {
             SignInWithMusicFiles();
-            Device.Run("tap btnMyIamgeView");
-            Device.Run("row gvChartItems 1");
-            Device.Run("ended");
-            Device.Run("back");
-            Device.Run("back");
-            Device.Run("tap btnImgBottom");
-            Device.Run("row musicwall_gridMusicWallItems 0");
-            Assert.Matches("(?s)row 0:.*\"Ghareeb\".*row 1:.*\"Happy\"", Device.Run("screen"));
+            foreach (string command in ("tap btnImgBottom;row musicwall_gridMusicWallItems 1;wait 1;tap btnLibrarySongs;row listView1 0;back;row listView1 1;back;back;back;"
+                + "tap btnMyIamgeView;row gvChartItems 1;ended;back;back;tap btnImgBottom;row musicwall_gridMusicWallItems 0").Split(';')) Device.Run(command);
+            string history = "(?s)row 0:.*\"Ghareeb\".*row 1:.*\"Happy\".*row 2:.*\"song_b.mp3\".*row 3:.*\"song_a.mp3\"";
+            Assert.Matches(history, Device.Run("screen"));
 
-            Device.Run("row lstPlaylist 1");
-            Assert.Contains("@lblHeaderTitle \"HISTORY\"", Device.Run("screen"));
-            Assert.Contains("youtube: playing TtSong00008", Device.Run("log"));
-            Device.Run("back");
-            Assert.Matches("(?s)row 0:.*\"Ghareeb\".*row 1:.*\"Happy\"", Device.Run("screen"));
+            string[] played = { "media: playing " + TestServer.Url + "media/preview_song9.mp3", "youtube: playing TtSong00008", "media: playing .*/song_b.mp3", "media: playing .*/song_a.mp3" };
+            for (int i = 0; i < played.Length; i++)
+            {
+                Device.Run("log");
+                Device.Run("row lstPlaylist " + i);
+                Assert.Contains("@lblHeaderTitle \"HISTORY\"", Device.Run("screen"));
+                Assert.Matches(played[i], Device.Run("log"));
+                Device.Run("back");
+            }
+            Assert.Matches(history, Device.Run("screen"));
             Device.Stop();
         }
     }

@@ -1,3 +1,4 @@
+using System.Linq;
 using AndroidStub;
 using Xunit;
 
@@ -65,6 +66,30 @@ namespace Tether.Tests
             string items = Device.Run("screen");
             Assert.Contains("@txtPageTitle \"Road\"", items);
             Assert.Contains("\"Amr Diab - Nour El Ain\"", items);
+            Device.Stop();
+        }
+
+        [Fact]
+        public void DozzanRowsPlayTheirOwnSongsAndAddToOnePlaylist()
+        {
+            Search("عمرو");
+            Device.Run("tap tabDozzan");
+            Device.Run("row lstDozzanSearch 1");
+            Assert.Contains("@player_SongName \"Nour El Ain\"", Device.Run("screen"));
+            Device.Run("back");
+            Device.Run("back");
+
+            foreach (string command in ("type txtsearch Amr;tap btnSearch;row lstYouTubeSearch 0 btnSongMenu;menu action_options_addto;tap btnAddNewPlaylist;type txtNewPlaylist Road;tap btnSaveNewPlaylist;"
+                + "row lstPlayListNames 0;button OK;tap tabDozzan;row lstDozzanSearch 0 btnMenu;menu add_to_playlist;row lstPlayLists 0;button OK;"
+                + "row lstDozzanSearch 1 btnMenu;menu add_to_playlist;row lstPlayLists 0;button OK").Split(';')) Device.Run(command);
+            Assert.Equal(3, Device.Run("log").Split('\n').Count(l => l == "alert: Added to playlist: Road"));
+
+            // the Dozzan rows have no path, so Player leaves them out; the YouTube row under them still plays
+            Device.Run("back");
+            Device.Run("tap btnImgBottom");
+            Device.Run("row musicwall_gridMusicWallItems 4");
+            Device.Run("row lstPlaylist 2");
+            Assert.Contains("@player_SongName \"Amr Diab - Tamally Maak\"", Device.Run("screen"));
             Device.Stop();
         }
 

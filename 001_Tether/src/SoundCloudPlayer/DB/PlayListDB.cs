@@ -986,7 +986,7 @@ namespace me.lanrovia.tether.DB
                     PlayListItems selected = null;
                     bool exists = false;
                     for (int i = 0; i < pli.Count; ++i)
-                        if (UPDetail_ServerPath == pli[i].UPDetail_ServerPath)
+                        if (UPDetail_ServerPath == pli[i].UPDetail_ServerPath && (UPDetail_ServerPath != "" || UPDetail_LocalPath == pli[i].UPDetail_LocalPath))
                         {
                             selected = pli[i];
                             exists = true;

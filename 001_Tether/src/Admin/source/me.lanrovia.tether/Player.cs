@@ -1637,6 +1637,7 @@ namespace me.lanrovia.tether
                             item.LocalPath = "";
                         }
                         item.AllowShare = playlistItemResult[i].UPDetail_AllowShare;
+                        if (i == iCurrentPlayingIndex) iCurrentPlayingIndex = lstSongs.Count; //rows left out before it
                         if (item.youtubeLink != "" || item.SoundCloudDownloadURL != "" || item.LocalPath != "")
                         {
                             lstSongs.Add(item);
@@ -1977,7 +1978,7 @@ namespace me.lanrovia.tether
 
                     if (!bIsHistory)
                     {
-                        clsStaticFunctions.db._PlayListDB.InsertHistoryItem(currentSong.SongName, currentSong.LocalPath, currentSong.youtubeLink == "" ? currentSong.SoundCloudDownloadURL : currentSong.youtubeLink, currentSong.AlbumName, currentSong.ArtistName, false, currentSong.ImageUrl);
+                        clsStaticFunctions.db._PlayListDB.InsertHistoryItem(currentSong.SongName, currentSong.LocalPath, currentSong.youtubeLink == "" ? (string.IsNullOrEmpty(currentSong.SoundCloudDownloadURL) ? currentSong.BeatPortPreviewURL ?? "" : currentSong.SoundCloudDownloadURL) : currentSong.youtubeLink, currentSong.AlbumName, currentSong.ArtistName, false, currentSong.ImageUrl);
                     }
 
                     ImageView vwCurrent = currentSong.img;
@@ -2234,6 +2235,7 @@ namespace me.lanrovia.tether
         protected override void OnDestroy()
         {
             base.OnDestroy();
+            bActivityRunning = false;
             YouTubePlayer = null;
             Finish();
             GC.Collect();
