@@ -1,4 +1,8 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using AndroidStub;
+using me.lanrovia;
 using Xamarin.InAppBilling;
 using Xunit;
 
@@ -97,6 +101,38 @@ namespace Tether.Tests
             Assert.Matches("(?s)row 0:.*\"Alpha\".*row 1:.*\"song_b.mp3\"", Device.Run("screen"));
             Device.Run("row lstPlaylist 1");
             Assert.Contains("Music/song_b.mp3", Device.Run("log"));
+            Device.Stop();
+        }
+
+        // The songs of a playlist on the server, by order, each marked when it has no cover.
+        static string ServerSongs(string playlist)
+        {
+            long id = TestServer.Read<List<TetherWebAPI_SelectUserPlaylist_Result>>(DataLogic.SelectUserPlaylist()).First(p => p.UserPlaylist_Name == playlist).UserPlaylist_ID;
+            return string.Join(" ", TestServer.Read<List<TetherWebAPI_SelectUserPlaylistDetails_Result>>(DataLogic.SelectUserPlaylistDetails(id))
+                .OrderBy(x => x.UPDetail_Order).Select(x => x.UPDetail_Order + ":" + x.UPDetail_SongName + (string.IsNullOrEmpty(x.UPDetail_ImageURL) ? "(no cover)" : "")));
+        }
+
+        [Fact]
+        public void DuplicateKeepsTheOrderDragFollowsADeleteAndAMovedSongKeepsItsCover()
+        {
+            string folder = PlayerTests.SignInWithMusicFiles();
+            File.WriteAllBytes(Path.Combine(folder, "sdcard", "Music", "song_c.mp3"), new byte[100]);
+            Device.Run("tap btnImgBottom");
+            NewPlaylist("A");
+            NewPlaylist("B");
+            Run("row musicwall_gridMusicWallItems 1", "wait 1", "tap btnLibrarySongs");
+            for (int i = 0; i < 3; i++) Run("row listView1 " + i + " btnMenu", "menu btnAddToPlaylist", "row listView1 0", "button OK");
+            Run("back", "row musicwall_gridMusicWallItems 4", "drag lstPlaylist 2 0", "back");
+            Run("row musicwall_gridMusicWallItems 4 musicwallitem_imgMenu", "menu musicitemrename_btnMusicItemDuplicateMenu", "tap playlistediting_btnSavePlayList");
+            Device.Run("row musicwall_gridMusicWallItems 6");
+            Assert.Matches("(?s)@txtPageTitle \"Duplicate of A\".*row 0:.*\"song_a.mp3\".*row 1:.*\"song_c.mp3\".*row 2:.*\"song_b.mp3\"", Device.Run("screen"));
+            Assert.Equal("0:song_a.mp3 1:song_c.mp3 2:song_b.mp3", ServerSongs("Duplicate of A"));
+
+            Run("row lstPlaylist 1 btnPlayListMenu", "menu menuDelete", "button OK", "drag lstPlaylist 0 2");
+            Assert.Matches("(?s)row 0:.*\"song_b.mp3\".*row 1:.*\"song_a.mp3\"", Device.Run("screen"));
+            Assert.Equal("0:song_b.mp3 1:song_a.mp3", ServerSongs("Duplicate of A"));
+            Run("row lstPlaylist 0 btnPlayListMenu", "menu menuMove", "row lstPlayLists 1");
+            Assert.Equal("0:song_b.mp3", ServerSongs("B"));
             Device.Stop();
         }
 

@@ -615,6 +615,7 @@ namespace me.lanrovia.tether.DB
 
                 var items = from PlayListItems in clsStaticFunctions.db.con.Table<PlayListItems>()
                             where PlayListItems.UserPlaylistExternaID == OrgPlaylist.UserPlaylistExternalID
+                            orderby PlayListItems.UPDetail_Order descending
                             select PlayListItems;
                 foreach (PlayListItems item in items)
                 {
@@ -1326,6 +1327,7 @@ namespace me.lanrovia.tether.DB
             try
             {
                 string msg = iPlayListItemID.ToString();
+                ReOrderPlayListItems(clsStaticFunctions.db.con.Get<PlayListItems>(iPlayListItemID).UserPlaylistExternaID);
                 PlayListItems selectedItem = clsStaticFunctions.db.con.Get<PlayListItems>(iPlayListItemID);
                 long iPlayListID = selectedItem.UserPlaylistExternaID;
 
@@ -1408,6 +1410,7 @@ namespace me.lanrovia.tether.DB
                 s.Name = playItem.UPDetail_SongName;
                 s.AlbumName = playItem.UPDetail_AlbumName;
                 s.ArtistName = playItem.UPDetail_ArtistName;
+                s.ImageUrl = playItem.UPDetail_ImageURL;
                 s.ServerPath = playItem.UPDetail_ServerPath;
                 s.LocalPath = playItem.UPDetail_LocalPath;
                 s.Order = OrderNum;
