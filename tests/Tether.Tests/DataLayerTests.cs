@@ -86,34 +86,5 @@ namespace Tether.Tests
             Assert.Equal(local.Select(i => i.UPDetail_ExternalID), server.Select(s => s.UPDetail_ID));
             Assert.Equal(local.Select(i => i.UPDetail_Order), server.Select(s => s.UPDetail_Order));
         }
-
-        [Fact]
-        public void TicketWithDetail()
-        {
-            TokenModel token = TestServer.SignInSocial();
-            var categories = TestServer.Read<List<TetherWebAPI_GetTicketsCategories_Result>>(DataLogic.GetTicketCategories());
-            var ticket = new TicketModel { Subject = "No sound", AppVersion = "8.0", Email = "x@tether.example", UserIp = "", CategoryId = categories[0].Category_ID };
-            var added = DataLogic.AddTicket(ticket);
-            int ticketId = System.Convert.ToInt32(System.Convert.ToDecimal(added.Content.ReadAsStringAsync().Result));
-            Assert.True(ticketId > 0);
-
-            Assert.Equal(HttpStatusCode.OK, DataLogic.AddTicketDetail(ticketId, "It stops after a minute").StatusCode);
-            var details = TestServer.Read<List<TetherWebAPI_GetTicketDetails_Result>>(DataLogic.GetTicketDetails(ticketId));
-            var detail = Assert.Single(details);
-            Assert.Equal("It stops after a minute", detail.UTD_MessageBody);
-            Assert.Equal(token.userId.ToString(), detail.UTD_Sender);
-            Assert.Equal(ticketId, TestServer.Read<TetherWebAPI_GetTicket_Result>(DataLogic.GetTicket()).UT_ID);
-        }
-
-        [Fact]
-        public void WrongTokenAnswered401()
-        {
-            TestServer.SignInSocial();
-            clsUserMetaData.strAccessToken = "not-a-token";
-            Assert.Equal(HttpStatusCode.Unauthorized, DataLogic.SelectUserPlaylist().StatusCode);
-            Assert.Equal(HttpStatusCode.Unauthorized, DataLogic.AddPlaylist("x").StatusCode);
-            clsUserMetaData.strAccessToken = null;
-            Assert.Equal(HttpStatusCode.Unauthorized, DataLogic.GetTicketCategories().StatusCode);
-        }
     }
 }

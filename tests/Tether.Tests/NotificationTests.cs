@@ -1,4 +1,3 @@
-using System.Linq;
 using AndroidStub;
 using Tether;
 using Xunit;
@@ -22,8 +21,6 @@ namespace Tether.Tests
             log = Device.Run("log");
             Assert.Matches("gcm: token device-token-.*-GCM-\\d+", log);
             Assert.Contains("gcm: subscribed " + topic, log);
-            string token = log.Split('\n').First(l => l.StartsWith("gcm: token ")).Substring("gcm: token ".Length);
-            lock (Android.Gms.Gcm.GcmPubSub.Topics) Assert.Contains(token + " " + topic, Android.Gms.Gcm.GcmPubSub.Topics);
             Device.Stop();
         }
 

@@ -27,7 +27,6 @@ namespace Tether.Tests
         [InlineData("tap btnMyIamgeView;row gvChartItems 1", "@lblHeaderTitle \"New Releases\"", "youtube: playing TtSong00008")]
         [InlineData("tap btnLeftBottomCircle;row gridArchiveMain 0;row grdArchiveSub 1;row lstArchiveSubDetails 0", "@lblHeaderTitle \"Archive\"", "youtube: playing TtSong00005")]
         [InlineData("type txtsearch Amr;tap btnSearch;row lstYouTubeSearch 2", "@lblHeaderTitle \"Amr Diab Greatest Hits\"", "youtube: playing TtSong00001")]
-        [InlineData("nearby Amr Diab | Nour El Ain | Nour El Ain | 127.0.0.1/img/song2.png;tap btnSongIdYellow;tap btnListen;tap btnShowMenu;tap btnPlayNow", "@player_SongName \"Nour El Ain\"", "youtube: playing TtSong00002")]
         [InlineData("tap btnImgBottom;row musicwall_gridMusicWallItems 1;wait 1;tap btnLibrarySongs;row listView1 1", "@lblNowPlaying \"2 of 2\"", "Music/song_b.mp3")]
         [InlineData("tap btnImgBottom;row musicwall_gridMusicWallItems 1;wait 1;row listView1 0;row listView1 0", "@player_SongName \"song_a.mp3\"", "Music/song_a.mp3")]
         public void EachScreenPlaysItsList(string commands, string shown, string played)

@@ -1,4 +1,3 @@
-// MetadataIntegrity library (missing from the first commit): the search-service address and the GET it shares.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;

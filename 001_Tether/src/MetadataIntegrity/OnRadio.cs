@@ -1,4 +1,3 @@
-// MetadataIntegrity library (missing from the first commit): OnRadio search through the search service.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;

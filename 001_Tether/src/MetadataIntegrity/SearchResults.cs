@@ -1,4 +1,3 @@
-// MetadataIntegrity library (missing from the first commit): the search result classes the app's views and Player read.
 namespace MetadataIntegrity
 {
     public class YouTubeSearchResult

@@ -1,4 +1,3 @@
-// MetadataIntegrity library (missing from the first commit): YouTube search and playlist items through the search service.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;

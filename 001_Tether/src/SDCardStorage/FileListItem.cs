@@ -1,4 +1,3 @@
-// A row of the My Library lists (missing from the first commit): one folder or media file.
 namespace me.lanrovia.tether.SDCardStorage
 {
     public class FileListItem

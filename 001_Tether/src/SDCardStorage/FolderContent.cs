@@ -1,4 +1,3 @@
-// Folder screen of My Library (missing from the first commit): the media files of one folder.
 using System;
 using System.Collections.Generic;
 using Android.App;

@@ -1,4 +1,3 @@
-// My Library screen (missing from the first commit): the music folders and songs MusicWall's storage scan found.
 using System;
 using Android.App;
 using Android.OS;

@@ -1,4 +1,3 @@
-// The device's storage roots for My Library (missing from the first commit).
 using System;
 using System.Collections.Generic;
 

@@ -9,33 +9,21 @@ namespace Android.Animation
         public long StartDelay { get; set; }
         public bool IsRunning { get; protected set; }
         public virtual void Start() => IsRunning = true;
-        public virtual void Cancel() => IsRunning = false;
-        public virtual void End() => IsRunning = false;
-        public event EventHandler AnimationStart;
-        public event EventHandler AnimationEnd;
-        public event EventHandler AnimationCancel;
         public event EventHandler AnimationRepeat;
     }
 
     public class ValueAnimator : Animator
     {
         public int RepeatCount { get; set; }
-        public ValueAnimatorRepeatMode RepeatMode { get; set; }
         public long Duration { get; private set; }
-        public Java.Lang.Object AnimatedValue => null;
         public static ValueAnimator OfInt(params int[] values) => new ValueAnimator();
-        public static ValueAnimator OfFloat(params float[] values) => new ValueAnimator();
         public virtual ValueAnimator SetDuration(long duration) { Duration = duration; return this; }
         public event EventHandler<AnimatorUpdateEventArgs> Update;
 
         public class AnimatorUpdateEventArgs : EventArgs
         {
-            public AnimatorUpdateEventArgs(ValueAnimator animation) { Animation = animation; }
-            public ValueAnimator Animation { get; }
         }
     }
-
-    public enum ValueAnimatorRepeatMode { Restart = 1, Reverse = 2 }
 }
 
 namespace Android.Views.Animations { internal static class ImportedOnly { } }

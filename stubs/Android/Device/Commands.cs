@@ -403,14 +403,8 @@ namespace AndroidStub
                     continue;
                 }
                 var dialog = (Dialog)window;
-                sb.Append("dialog ").Append(dialog.GetType().Name);
-                if (dialog.TitleText != null) sb.Append(" \"").Append(dialog.TitleText).Append('"');
-                sb.Append('\n');
-                if (dialog is AlertDialog alert)
-                {
-                    if (alert.MessageText != null) sb.Append("  \"").Append(alert.MessageText).Append("\"\n");
-                    if (alert.Items != null) for (int i = 0; i < alert.Items.Length; i++) sb.Append("  item ").Append(i).Append(": \"").Append(alert.Items[i]).Append("\"\n");
-                }
+                sb.Append("dialog ").Append(dialog.GetType().Name).Append('\n');
+                if (dialog is AlertDialog alert && alert.MessageText != null) sb.Append("  \"").Append(alert.MessageText).Append("\"\n");
                 Print(sb, dialog.Content, 1);
                 if (dialog is AlertDialog a2 && a2.Buttons.Count > 0)
                     sb.Append("  buttons: ").Append(string.Join(" ", a2.Buttons.Values.Select(b => "[" + b.Text + "]"))).Append('\n');

@@ -31,7 +31,6 @@ namespace AndroidStub
         public static bool NetworkOn { get; set; } = true;
         public static Assembly AppAssembly { get; private set; }
         public static string[] FacebookAccount { get; set; } = DefaultFacebookAccount;
-        public static Activity CurrentActivity => Top;
         public static Activity Top { get { lock (stack) return stack.LastOrDefault(); } }
         public static IReadOnlyList<Activity> Activities { get { lock (stack) return stack.ToList(); } }
         // The full text of the last exception the app did not catch.
@@ -61,7 +60,7 @@ namespace AndroidStub
             if (App != null) Stop();
             DataFolder = Path.GetFullPath(dataFolder);
             string personal = Path.Combine(DataFolder, "personal");
-            foreach (var dir in new[] { personal, SdCard, Path.Combine(DataFolder, "prefs") }) Directory.CreateDirectory(dir);
+            foreach (var dir in new[] { personal, SdCard }) Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("HOME", personal);
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", personal);
             // The phone's network reaches only this machine: other hosts go to a closed local port and fail.
@@ -108,8 +107,6 @@ namespace AndroidStub
         public static void RunOnUi(Action action) { lock (queue) queue.Enqueue(action); }
         // Inline on the UI thread, else queued.
         internal static void Ui(Action action) { if (OnUiThread) action(); else RunOnUi(action); }
-        // Delayed posts are not waited for: "wait SECONDS" lets them come.
-        internal static void RunOnUiAfter(Action action, long delayMillis) => Task.Delay((int)Math.Max(0, delayMillis)).ContinueWith(_ => RunOnUi(action), TaskScheduler.Default);
         public static void Track(Task task) { lock (tracked) tracked.Add(task); }
         static volatile bool layoutRequested;
         internal static void RequestLayout() => layoutRequested = true;
@@ -355,7 +352,6 @@ namespace AndroidStub
             return sticky;
         }
         static bool IsRegistered(BroadcastReceiver r) { lock (receivers) return receivers.Any(x => x.Receiver == r); }
-        internal static void UnregisterReceiver(BroadcastReceiver receiver) { lock (receivers) receivers.RemoveAll(r => r.Receiver == receiver); }
 
         internal static void Broadcast(Intent intent)
         {

@@ -146,11 +146,6 @@ namespace AndroidStub
                 if (Get("text") != null) t.Text = Res.Text(Get("text"));
                 if (Get("hint") != null) t.Hint = Res.Text(Get("hint"));
             }
-            if (view is ToggleButton tb)
-            {
-                if (Get("textOn") != null) tb.TextOn = Res.Text(Get("textOn"));
-                if (Get("textOff") != null) tb.TextOff = Res.Text(Get("textOff"));
-            }
             if (view is CompoundButton cb && Get("checked") == "true") cb.Checked = true;
             if (view is ImageView iv && Get("src") != null) iv.Source = Get("src").Replace("@mipmap/", "@drawable/");
             if (view is ProgressBar pb)
@@ -248,24 +243,9 @@ namespace AndroidStub
     {
         readonly List<XAttribute> attributes;
         public XmlAttributeSet(XElement e) { attributes = e.Attributes().Where(x => !x.IsNamespaceDeclaration).ToList(); }
-        public int AttributeCount => attributes.Count;
-        public string GetAttributeName(int index) => attributes[index].Name.LocalName;
-        public string GetAttributeValue(int index) => attributes[index].Value;
         public string GetAttributeValue(string @namespace, string name) =>
             (attributes.FirstOrDefault(x => x.Name.LocalName == name && (@namespace == null || x.Name.NamespaceName == @namespace))
              ?? attributes.FirstOrDefault(x => x.Name.LocalName == name))?.Value;
-        public int GetAttributeIntValue(string ns, string attribute, int defaultValue) => int.TryParse(GetAttributeValue(ns, attribute), out int v) ? v : defaultValue;
-        public bool GetAttributeBooleanValue(string ns, string attribute, bool defaultValue) => bool.TryParse(GetAttributeValue(ns, attribute), out bool v) ? v : defaultValue;
-        public float GetAttributeFloatValue(string ns, string attribute, float defaultValue) =>
-            float.TryParse(GetAttributeValue(ns, attribute), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float v) ? v : defaultValue;
-        public int GetAttributeResourceValue(string ns, string attribute, int defaultValue)
-        {
-            int v = Res.Reference(GetAttributeValue(ns, attribute), false);
-            return v != 0 ? v : defaultValue;
-        }
-        public string IdAttribute => GetAttributeValue(Res.AndroidNs, "id");
-        public string ClassAttribute => GetAttributeValue(null, "class");
-        public int StyleAttribute => Res.Reference(GetAttributeValue(null, "style"), false);
     }
 }
 

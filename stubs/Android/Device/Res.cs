@@ -142,23 +142,11 @@ namespace AndroidStub
         public static string IdName(int id) => id == -1 ? null : NameOf("id", id);
         public static string DrawableName(int id) => NameOf("drawable", id) ?? NameOf("mipmap", id) ?? NameOf(id) ?? id.ToString();
 
-        public static string Value(string kind, int id)
-        {
-            string name = NameOf(kind, id);
-            return name != null && values.TryGetValue(kind + "/" + name, out var v) ? v : null;
-        }
-
         public static string String(int id)
         {
             string name = NameOf("string", id);
             if (name != null && values.TryGetValue("string/" + name, out var v)) return v;
             throw new Android.Content.Res.Resources.NotFoundException("String resource ID #0x" + id.ToString("x"));
-        }
-
-        public static string[] StringArray(int id)
-        {
-            string name = NameOf("array", id);
-            return name != null && arrays.TryGetValue(name, out var v) ? v : new string[0];
         }
 
         // A layout attribute's text: @string/name through values, else the literal.
@@ -170,7 +158,6 @@ namespace AndroidStub
             return Unescape(raw);
         }
 
-        public static Android.Graphics.Color Color(int id) => ParseColor(Value("color", id));
         public static Android.Graphics.Color ParseColor(string raw)
         {
             if (raw != null && raw.StartsWith("@color/") && values.TryGetValue("color/" + raw.Substring(7), out var v)) raw = v;
@@ -178,8 +165,6 @@ namespace AndroidStub
             catch (ArgumentException) { return Android.Graphics.Color.Black; }
         }
         static string Expand(string c) => c.Length == 4 || c.Length == 5 ? "#" + string.Concat(c.Substring(1).Select(ch => new string(ch, 2))) : c;
-
-        public static float DimensionById(int id) => Dimension(Value("dimen", id), 0);
 
         // match_parent / wrap_content / NNdp (2 px each) / NNsp / NNpx / @dimen/name.
         public static int Dimension(string raw, int defaultValue)

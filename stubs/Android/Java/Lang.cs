@@ -1,7 +1,6 @@
-// Stands in for Java.Lang (Mono.Android): Object with its value conversions, Class, Integer, Thread, Runnable, exceptions.
+// Stands in for Java.Lang (Mono.Android): Object with its value conversions, Class, Integer, exceptions.
 using System;
 using System.Linq;
-using System.Threading.Tasks;
 using Android.Runtime;
 using AndroidStub;
 
@@ -16,11 +15,9 @@ namespace Java.Lang
         public Object(IntPtr handle, JniHandleOwnership transfer) { }
         internal Object(object value) { Value = value; }
 
-        public IntPtr Handle => IntPtr.Zero;
         public Class Class => new Class(GetType());
         public void Dispose() { Dispose(true); }
         protected virtual void Dispose(bool disposing) { }
-        public T JavaCast<T>() where T : class => this as T;
 
         public override string ToString() => Value != null ? Value.ToString() : base.ToString();
         public override bool Equals(object obj) =>
@@ -30,16 +27,7 @@ namespace Java.Lang
         internal static Object Wrap(object value) => value == null ? null : value as Object ?? new Object(value);
 
         public static implicit operator Object(int value) => new Integer(value);
-        public static implicit operator Object(long value) => new Object(value);
-        public static implicit operator Object(bool value) => new Object(value);
-        public static implicit operator Object(double value) => new Object(value);
-        public static implicit operator Object(float value) => new Object(value);
         public static implicit operator Object(string value) => value == null ? null : new Object(value);
-        public static explicit operator int(Object value) => Convert.ToInt32(value.Value);
-        public static explicit operator long(Object value) => Convert.ToInt64(value.Value);
-        public static explicit operator bool(Object value) => Convert.ToBoolean(value.Value);
-        public static explicit operator double(Object value) => Convert.ToDouble(value.Value);
-        public static explicit operator string(Object value) => value?.ToString();
     }
 
     public interface ICharSequence : IJavaObject { }
@@ -49,26 +37,9 @@ namespace Java.Lang
         public CharSequence(string s) : base(s) { }
     }
 
-    // Java's String.format for the %s / %d / %1$s forms of Android string resources.
-    internal static class StringFormat
-    {
-        public static string Format(string format, object[] args)
-        {
-            int next = 0;
-            return System.Text.RegularExpressions.Regex.Replace(format ?? "", @"%(?:(\d+)\$)?[-#+ 0,(]*\d*(?:\.\d+)?([sdf%])", m =>
-            {
-                if (m.Groups[2].Value == "%") return "%";
-                int i = m.Groups[1].Success ? int.Parse(m.Groups[1].Value) - 1 : next++;
-                return i < args.Length ? System.Convert.ToString(args[i], System.Globalization.CultureInfo.InvariantCulture) : m.Value;
-            });
-        }
-    }
-
     public sealed class Integer : Object
     {
         public Integer(int value) : base(value) { }
-        public int IntValue() => (int)Value;
-        public static Integer ValueOf(int value) => new Integer(value);
     }
 
     public sealed class Class : Object
@@ -76,7 +47,6 @@ namespace Java.Lang
         public Class(Type type) { Type = type; }
         public Type Type { get; }
         public string Name => Java.Names.JavaName(Type);
-        public string SimpleName => Type.Name;
 
         // "me.lanrovia.tether.SongIdSearch" or an [Activity(Name=...)] name to the type in the app or the stand-ins.
         public static Class ForName(string className)
@@ -87,48 +57,23 @@ namespace Java.Lang
         }
     }
 
-    public interface IRunnable : IJavaObject { void Run(); }
-
-    public class Runnable : Object, IRunnable
-    {
-        readonly Action action;
-        public Runnable(Action handler) { action = handler; }
-        public void Run() => action?.Invoke();
-    }
-
-    // Runs on a worker the device waits for.
-    public class Thread : Object, IRunnable
-    {
-        readonly Action action;
-        public Thread() { }
-        public Thread(Action runHandler) { action = runHandler; }
-        public Thread(IRunnable runnable) { action = runnable.Run; }
-        public virtual void Run() => action?.Invoke();
-        public void Start() => Device.Track(Task.Run(Run));
-        public static void Sleep(long millis) => System.Threading.Thread.Sleep((int)millis);
-    }
-
     public class Throwable : System.Exception
     {
-        public Throwable() { }
         public Throwable(string message) : base(message) { }
         public Throwable(string message, System.Exception inner) : base(message, inner) { }
     }
     public class Exception : Throwable
     {
-        public Exception() { }
         public Exception(string message) : base(message) { }
         public Exception(string message, System.Exception inner) : base(message, inner) { }
     }
     public class RuntimeException : Exception
     {
-        public RuntimeException() { }
         public RuntimeException(string message) : base(message) { }
         public RuntimeException(string message, System.Exception inner) : base(message, inner) { }
     }
     public class IllegalStateException : RuntimeException
     {
-        public IllegalStateException() { }
         public IllegalStateException(string message) : base(message) { }
     }
     public class ClassNotFoundException : Exception

@@ -1,7 +1,6 @@
 // Stands in for Android.Media (Mono.Android): MediaPlayer plays nothing, counts time and completes on the device's "ended".
 using System;
 using System.Diagnostics;
-using Android.Content;
 using Android.Runtime;
 using AndroidStub;
 
@@ -26,8 +25,6 @@ namespace Android.Media
             if (source != null) throw new Java.Lang.IllegalStateException("setDataSource in state " + (prepared ? "prepared" : "initialized"));
             source = path;
         }
-        public void SetDataSource(Context context, Android.Net.Uri uri) => SetDataSource(uri.ToString());
-        public void SetAudioStreamType([GeneratedEnum] Stream streamtype) { }
         public void Prepare()
         {
             if (source == null) throw new Java.Lang.IllegalStateException("prepare without a data source");
@@ -56,12 +53,9 @@ namespace Android.Media
             });
         }
         public void Pause() => clock.Pause();
-        public void Stop() => clock.Stop();
         public void SeekTo(int msec) => clock.SeekTo(msec);
         public void Reset() { if (clock.IsPlaying) Device.AddLog("media: stopped " + source); clock.Stop(); source = null; prepared = false; }
         public void Release() => Reset();
-        public void SetVolume(float leftVolume, float rightVolume) { }
-        public bool Looping { get; set; }
         public bool IsPlaying => clock.IsPlaying;
         public int CurrentPosition => clock.Position;
         public int Duration => prepared ? clock.Duration : 0;
@@ -70,21 +64,18 @@ namespace Android.Media
         public interface IOnCompletionListener : IJavaObject { void OnCompletion(MediaPlayer mp); }
     }
 
-    public enum Stream { VoiceCall = 0, System = 1, Ring = 2, Music = 3, Alarm = 4, Notification = 5 }
-
     public static class RingtoneManager
     {
         public static Android.Net.Uri GetDefaultUri([GeneratedEnum] RingtoneType type) => Android.Net.Uri.Parse("content://settings/system/notification_sound");
     }
 
-    [Flags] public enum RingtoneType { Ringtone = 1, Notification = 2, Alarm = 4, All = 7 }
+    [Flags] public enum RingtoneType { Notification = 2 }
 
     // Reads the tags of a music file from its ID3v1 tail (artist, album, title); nothing else.
     public class MediaMetadataRetriever : Java.Lang.Object
     {
         string path;
         public void SetDataSource(string path) => this.path = path;
-        public void SetDataSource(Context context, Android.Net.Uri uri) => path = uri.Path;
         public byte[] GetEmbeddedPicture() => null;
         public string ExtractMetadata([GeneratedEnum] MetadataKey keyCode)
         {
@@ -96,10 +87,9 @@ namespace Android.Media
             string v = System.Text.Encoding.Latin1.GetString(bytes, bytes.Length - 128 + offset, 30).TrimEnd('\0', ' ');
             return v.Length == 0 ? null : v;
         }
-        public void Release() { }
     }
 
-    public enum MetadataKey { CdTrackNumber = 0, Album = 1, Artist = 2, Author = 3, Composer = 4, Date = 5, Genre = 6, Title = 7, Year = 8, Duration = 9 }
+    public enum MetadataKey { Album = 1, Artist = 2, Title = 7 }
 }
 
 namespace AndroidStub

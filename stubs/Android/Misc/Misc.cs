@@ -27,18 +27,12 @@ namespace Android.Webkit
         }
         public string GetMimeTypeFromExtension(string extension) =>
             extension != null && types.TryGetValue(extension.ToLowerInvariant(), out var t) ? t : null;
-        public string GetExtensionFromMimeType(string mimeType)
-        {
-            foreach (var kv in types) if (kv.Value == mimeType) return kv.Key;
-            return null;
-        }
-        public bool HasExtension(string extension) => GetMimeTypeFromExtension(extension) != null;
     }
 }
 
 namespace Android.Views.InputMethods
 {
-    public enum ImeAction { ImeNull = 0, Unspecified = 0, None = 1, Go = 2, Search = 3, Send = 4, Next = 5, Done = 6, Previous = 7 }
+    public enum ImeAction { Go = 2, Search = 3, Send = 4, Next = 5, Done = 6 }
 
 }
 
@@ -47,10 +41,6 @@ namespace Android.Telephony
     public class TelephonyManager : Java.Lang.Object
     {
         public string DeviceId => "358240051111110";
-        public string NetworkOperatorName => "Stub Mobile";
-        public string SimCountryIso => "us";
-        public string NetworkCountryIso => "us";
-        public string Line1Number => "";
     }
 }
 
@@ -58,10 +48,6 @@ namespace Android.Provider
 {
     public static class Settings
     {
-        public static class Secure
-        {
-            public const string AndroidId = "android_id";
-        }
     }
 }
 
@@ -72,6 +58,5 @@ namespace Android.Annotation
     [AttributeUsage(AttributeTargets.All)]
     public sealed class TargetApiAttribute : Attribute
     {
-        public int Value { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-// Stands in for Android.Text and Android.Text.Method (Mono.Android): text change events, input types, TextUtils.
+// Stands in for Android.Text and Android.Text.Method (Mono.Android): text change events.
 using System;
 using System.Collections.Generic;
 using Android.Runtime;
@@ -30,22 +30,7 @@ namespace Android.Text
     public interface ITextWatcher : IJavaObject
     {
         void AfterTextChanged(IEditable s);
-        void BeforeTextChanged(Java.Lang.ICharSequence s, int start, int count, int after);
         void OnTextChanged(Java.Lang.ICharSequence s, int start, int before, int count);
-    }
-
-    [Flags]
-    public enum InputTypes
-    {
-        Null = 0, ClassText = 1, ClassNumber = 2, ClassPhone = 3, ClassDatetime = 4,
-        TextVariationEmailAddress = 32, TextVariationPassword = 128, TextVariationVisiblePassword = 144,
-        TextFlagCapSentences = 16384, TextFlagMultiLine = 131072, NumberFlagDecimal = 8192
-    }
-
-    public static class TextUtils
-    {
-        public static bool IsEmpty(string str) => string.IsNullOrEmpty(str);
-        public enum TruncateAt { Start = 0, Middle = 1, End = 2, Marquee = 3 }
     }
 }
 

@@ -10,7 +10,6 @@ namespace Android.Gms.Ads
     // Shows no ads.
     public class AdView : global::Android.Views.View
     {
-        public AdView(Context context) : base(context) { }
         public AdView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public void LoadAd(AdRequest adRequest) { }
     }
@@ -52,23 +51,20 @@ namespace Android.Gms.Gcm
         public virtual void OnMessageReceived(string from, Bundle data) { }
     }
 
-    // Records topic subscriptions: Topics holds "token topic" for each subscribed topic.
+    // Logs topic subscriptions.
     public class GcmPubSub : Java.Lang.Object
     {
-        public static readonly List<string> Topics = new List<string>();
         static readonly GcmPubSub instance = new GcmPubSub();
 
         public static GcmPubSub GetInstance(Context context) => instance;
 
         public void Subscribe(string registrationToken, string topic, Bundle extras)
         {
-            lock (Topics) { if (!Topics.Contains(registrationToken + " " + topic)) Topics.Add(registrationToken + " " + topic); }
             Device.AddLog("gcm: subscribed " + topic);
         }
 
         public void Unsubscribe(string registrationToken, string topic)
         {
-            lock (Topics) Topics.Remove(registrationToken + " " + topic);
             Device.AddLog("gcm: unsubscribed " + topic);
         }
     }

@@ -142,11 +142,11 @@ namespace UniversalImageLoader.Core
 
 namespace UniversalImageLoader.Core.Assist
 {
-    public enum ImageScaleType { None, Exactly }
+    public enum ImageScaleType { Exactly }
 
     public class FailReason : Java.Lang.Object
     {
-        public enum FailType { IoError, DecodingError, NetworkDenied, OutOfMemory, Unknown }
+        public enum FailType { IoError, DecodingError, NetworkDenied }
 
         public FailReason(FailType type, Exception cause) { Type = type; Cause = cause; }
         public FailType Type { get; }

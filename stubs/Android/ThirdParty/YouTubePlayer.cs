@@ -27,9 +27,9 @@ namespace Com.Google.Android.Youtube.Player
         void OnVideoStarted();
     }
 
-    public enum YouTubePlayerPlayerStyle { Default, Minimal, Chromeless }
+    public enum YouTubePlayerPlayerStyle { Chromeless }
 
-    public enum YouTubePlayerErrorReason { InternalError, NetworkError, NotPlayable, UnknownError }
+    public enum YouTubePlayerErrorReason { }
 
     // Initialization never fails here, so no error dialog is ever asked for.
     public sealed class YouTubeInitializationResult : Java.Lang.Object

@@ -16,22 +16,17 @@ namespace Android.Views
         public View(Context context) { Context = context; }
         public View(Context context, IAttributeSet attrs) : this(context) { }
         public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context) { }
-        public View(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context) { }
         protected View(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public Context Context { get; private set; }
         public virtual int Id { get; set; } = NoId;
         public IViewParent Parent { get; internal set; }
-        public View RootView => Parent is View p ? p.RootView : this;
         public virtual ViewStates Visibility { get; set; } = ViewStates.Visible;
         public virtual bool Enabled { get; set; } = true;
         public virtual bool Clickable { get; set; }
         public virtual bool LongClickable { get; set; }
         public bool Focusable { get; set; }
-        public bool FocusableInTouchMode { get; set; }
         public bool Selected { get; set; }
-        public bool Activated { get; set; }
-        public bool Pressed { get; set; }
         public bool IsShown => Visibility == ViewStates.Visible && (!(Parent is View p) || p.IsShown);
         public Java.Lang.Object Tag { get; set; }
         // The adapter position when this view is a row of an adapter view.
@@ -39,30 +34,17 @@ namespace Android.Views
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
         public Drawable Background { get; set; }
         public float Alpha { get; set; } = 1;
-        public float Rotation { get; set; }
-        public float ScaleX { get; set; } = 1;
-        public float ScaleY { get; set; } = 1;
-        public float TranslationX { get; set; }
-        public float TranslationY { get; set; }
         public string ContentDescription { get; set; }
         public int PaddingLeft { get; private set; }
         public int PaddingTop { get; private set; }
         public int PaddingRight { get; private set; }
         public int PaddingBottom { get; private set; }
-        public Android.Content.Res.Resources Resources => Context?.Resources;
         public ViewTreeObserver ViewTreeObserver { get; } = new ViewTreeObserver();
-        public Java.Lang.Object GetTag(int key) => null;
 
         // There is no real layout: sizes come from the layout parameters, else a phone-like default.
         public int Width => LayoutParameters != null && LayoutParameters.Width > 0 ? LayoutParameters.Width
             : LayoutParameters != null && LayoutParameters.Width == ViewGroup.LayoutParams.MatchParent ? Device.ScreenWidth : 200;
         public int Height => LayoutParameters != null && LayoutParameters.Height > 0 ? LayoutParameters.Height : 120;
-        public int MeasuredWidth => Width;
-        public int MeasuredHeight => Height;
-        public int Left => (int)x;
-        public int Top => (int)y;
-        public int Right => Left + Width;
-        public int Bottom => Top + Height;
         public int ScrollX { get; set; }
         public int ScrollY { get; set; }
         float x, y;
@@ -71,43 +53,22 @@ namespace Android.Views
         public void SetX(float value) => x = value;
         public void SetY(float value) => y = value;
         public void GetDrawingRect(Rect outRect) { outRect.Set(ScrollX, ScrollY, ScrollX + Width, ScrollY + Height); }
-        public bool GetGlobalVisibleRect(Rect r) { GetDrawingRect(r); return IsShown; }
-        public void GetLocationOnScreen(int[] location) { location[0] = Left; location[1] = Top; }
-        public void Layout(int l, int t, int r, int b) { x = l; y = t; }
-        public void Measure(int widthMeasureSpec, int heightMeasureSpec) { }
-        protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom) { }
-        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) { }
-        protected void SetMeasuredDimension(int measuredWidth, int measuredHeight) { }
         protected virtual void OnFinishInflate() { }
         internal void FinishInflate() => OnFinishInflate();
-        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh) { }
 
         public void SetPadding(int left, int top, int right, int bottom)
         {
             PaddingLeft = left; PaddingTop = top; PaddingRight = right; PaddingBottom = bottom;
         }
         public void SetBackgroundColor(Color color) { Background = new ColorDrawable(color); }
-        public void SetBackgroundResource(int resid) { Background = new Drawable { Source = Res.DrawableName(resid) }; }
         public void SetBackgroundDrawable(Drawable d) { Background = d; }
-        public void SetMinimumHeight(int minHeight) { }
-        public void SetMinimumWidth(int minWidth) { }
-        public void Invalidate() { }
-        public void RequestLayout() { }
-        public void RefreshDrawableState() { }
         public virtual void BringToFront() { }
         public bool RequestFocus() => true;
-        public void ClearFocus() { }
-        public IWindowToken WindowToken => null;
-
-        public bool Post(Action action) { Device.RunOnUi(action); return true; }
-        public bool Post(Java.Lang.IRunnable action) { Device.RunOnUi(action.Run); return true; }
-        public bool PostDelayed(Action action, long delayMillis) { Device.RunOnUiAfter(action, delayMillis); return true; }
 
         // Finds this view or a descendant with the id (ViewGroup searches its children).
         public View FindViewById(int id) => FindViewTraversal(id);
         public T FindViewById<T>(int id) where T : View => (T)FindViewTraversal(id);
         internal virtual View FindViewTraversal(int id) => Id == id && id != NoId ? this : null;
-        public View FindViewWithTag(Java.Lang.Object tag) => Equals(Tag, tag) ? this : null;
 
         // Clicks: the Click event and SetOnClickListener replace each other, as in Xamarin.Android.
         IOnClickListener clickListener;
@@ -131,15 +92,9 @@ namespace Android.Views
             if (click != null) { click(this, EventArgs.Empty); return true; }
             return false;
         }
-        public bool CallOnClick() => PerformClick();
 
         IOnLongClickListener longClickListener;
         EventHandler<LongClickEventArgs> longClick;
-        public event EventHandler<LongClickEventArgs> LongClick
-        {
-            add { longClickListener = null; longClick += value; LongClickable = true; }
-            remove { longClick -= value; }
-        }
         public void SetOnLongClickListener(IOnLongClickListener l)
         {
             longClick = null;
@@ -168,7 +123,6 @@ namespace Android.Views
             add { dragListener = null; drag += value; }
             remove { drag -= value; }
         }
-        public void SetOnDragListener(IOnDragListener l) { drag = null; dragListener = l; }
         internal bool HasDragHandler => dragListener != null || drag != null;
         internal bool DispatchDrag(DragEvent e)
         {
@@ -183,8 +137,6 @@ namespace Android.Views
             Device.CurrentDrag = new DragEvent(DragAction.Started, 0, 0, data, myLocalState);
             return true;
         }
-        public bool StartDragAndDrop(ClipData data, DragShadowBuilder shadowBuilder, Java.Lang.Object myLocalState, int flags) =>
-            StartDrag(data, shadowBuilder, myLocalState, flags);
 
         public interface IOnClickListener : IJavaObject { void OnClick(View v); }
         public interface IOnLongClickListener : IJavaObject { bool OnLongClick(View v); }
@@ -203,14 +155,12 @@ namespace Android.Views
         }
         public class DragShadowBuilder : Java.Lang.Object
         {
-            public DragShadowBuilder() { }
             public DragShadowBuilder(View view) { View = view; }
             public View View { get; }
         }
     }
 
     public interface IViewParent : IJavaObject { }
-    public interface IWindowToken { }
 
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
 
@@ -226,30 +176,17 @@ namespace Android.Views
         public DragAction Action { get; }
         public ClipData ClipData { get; }
         public Java.Lang.Object LocalState { get; }
-        public bool Result => true;
         public float GetX() => x;
         public float GetY() => y;
     }
 
     public class KeyEvent : Java.Lang.Object
     {
-        public KeyEventActions Action { get; }
-        public Keycode KeyCode { get; }
-        public KeyEvent(KeyEventActions action, Keycode code) { Action = action; KeyCode = code; }
     }
-    public enum KeyEventActions { Down = 0, Up = 1, Multiple = 2 }
-    public enum Keycode { Unknown = 0, Back = 4, Enter = 66, Search = 84, Menu = 82 }
 
     public class ViewTreeObserver : Java.Lang.Object
     {
-        public bool IsAlive => true;
         public void AddOnScrollChangedListener(IOnScrollChangedListener listener) { }
-        public void RemoveOnScrollChangedListener(IOnScrollChangedListener listener) { }
-        public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener listener) { }
-        public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener listener) { }
-        public event EventHandler GlobalLayout;
-        public event EventHandler ScrollChanged;
         public interface IOnScrollChangedListener : IJavaObject { void OnScrollChanged(); }
-        public interface IOnGlobalLayoutListener : IJavaObject { void OnGlobalLayout(); }
     }
 }

@@ -14,21 +14,14 @@ namespace Android.Widget
     public interface IAdapter : IJavaObject
     {
         int Count { get; }
-        Java.Lang.Object GetItem(int position);
         long GetItemId(int position);
         View GetView(int position, View convertView, ViewGroup parent);
-        int GetItemViewType(int position);
-        int ViewTypeCount { get; }
-        bool HasStableIds { get; }
-        bool IsEmpty { get; }
         void RegisterDataSetObserver(DataSetObserver observer);
         void UnregisterDataSetObserver(DataSetObserver observer);
     }
 
     public interface IListAdapter : IAdapter
     {
-        bool AreAllItemsEnabled();
-        bool IsEnabled(int position);
     }
 
     public interface ISpinnerAdapter : IAdapter
@@ -40,64 +33,21 @@ namespace Android.Widget
     {
         readonly List<DataSetObserver> observers = new List<DataSetObserver>();
         public BaseAdapter() { }
-        protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public abstract int Count { get; }
-        public abstract Java.Lang.Object GetItem(int position);
         public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
         public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
-        public virtual int GetItemViewType(int position) => 0;
-        public virtual int ViewTypeCount => 1;
-        public virtual bool HasStableIds => false;
-        public virtual bool IsEmpty => Count == 0;
-        public virtual bool AreAllItemsEnabled() => true;
-        public virtual bool IsEnabled(int position) => true;
         public virtual void RegisterDataSetObserver(DataSetObserver observer) { lock (observers) observers.Add(observer); }
         public virtual void UnregisterDataSetObserver(DataSetObserver observer) { lock (observers) observers.Remove(observer); }
         public virtual void NotifyDataSetChanged() { foreach (var o in Observers()) o.OnChanged(); }
-        public virtual void NotifyDataSetInvalidated() { foreach (var o in Observers()) o.OnInvalidated(); }
         DataSetObserver[] Observers() { lock (observers) return observers.ToArray(); }
     }
 
     public abstract class BaseAdapter<T> : BaseAdapter
     {
         public BaseAdapter() { }
-        protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public abstract T this[int position] { get; }
-        public override Java.Lang.Object GetItem(int position) => Java.Lang.Object.Wrap(this[position]);
-    }
-
-    // Rows are the item's text in a TextView (the layout's root, or its @android:id/text1).
-    public class ArrayAdapter<T> : BaseAdapter<T>
-    {
-        readonly Context context;
-        readonly int resource;
-        readonly List<T> items;
-        int dropDownResource;
-        public ArrayAdapter(Context context, int textViewResourceId) : this(context, textViewResourceId, new List<T>()) { }
-        public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects) { this.context = context; resource = dropDownResource = textViewResourceId; items = objects.ToList(); }
-        public ArrayAdapter(Context context, int textViewResourceId, T[] objects) : this(context, textViewResourceId, (IList<T>)objects) { }
-        public Context Context => context;
-        public override int Count => items.Count;
-        public override T this[int position] => items[position];
-        public override long GetItemId(int position) => position;
-        public void Add(T item) { items.Add(item); NotifyDataSetChanged(); }
-        public void AddAll(ICollection<T> collection) { items.AddRange(collection); NotifyDataSetChanged(); }
-        public void Insert(T item, int index) { items.Insert(index, item); NotifyDataSetChanged(); }
-        public void Remove(T item) { items.Remove(item); NotifyDataSetChanged(); }
-        public void Clear() { items.Clear(); NotifyDataSetChanged(); }
-        public int GetPosition(T item) => items.IndexOf(item);
-        public void SetDropDownViewResource(int resource) => dropDownResource = resource;
-        public override View GetView(int position, View convertView, ViewGroup parent) => Row(resource, position, parent);
-        public override View GetDropDownView(int position, View convertView, ViewGroup parent) => Row(dropDownResource, position, parent);
-        View Row(int layout, int position, ViewGroup parent)
-        {
-            var view = LayoutInflater.From(context).Inflate(layout, parent, false);
-            var text = view as TextView ?? view.FindViewById<TextView>(Android.Resource.Id.Text1);
-            if (text != null) text.Text = items[position]?.ToString();
-            return view;
-        }
     }
 
     public abstract class AdapterView : ViewGroup
@@ -105,9 +55,7 @@ namespace Android.Widget
         public const int InvalidPosition = -1;
         public const long InvalidRowId = long.MinValue;
 
-        protected AdapterView(Context context) : base(context) { }
         protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         // The adapter, the rows it rendered and whether they are out of date.
         internal IAdapter RawAdapter { get; private set; }
@@ -151,20 +99,9 @@ namespace Android.Widget
 
         public int Count => RawAdapter?.Count ?? 0;
         public int FirstVisiblePosition => 0;
-        public int LastVisiblePosition => Count - 1;
-        public Java.Lang.Object GetItemAtPosition(int position) => RawAdapter?.GetItem(position);
         public long GetItemIdAtPosition(int position) => RawAdapter?.GetItemId(position) ?? InvalidRowId;
-        public int GetPositionForView(View view)
-        {
-            for (var v = view; v != null; v = v.Parent as View)
-                if (v.Parent == this) return v.RowPosition;
-            return InvalidPosition;
-        }
-        public View EmptyView { get; set; }
 
         public virtual int SelectedItemPosition { get; private set; } = InvalidPosition;
-        public Java.Lang.Object SelectedItem => SelectedItemPosition >= 0 && SelectedItemPosition < Count ? GetItemAtPosition(SelectedItemPosition) : null;
-        public long SelectedItemId => SelectedItemPosition >= 0 && SelectedItemPosition < Count ? GetItemIdAtPosition(SelectedItemPosition) : InvalidRowId;
         public View SelectedView => rows.FirstOrDefault(r => r.RowPosition == SelectedItemPosition);
         public virtual void SetSelection(int position) => SelectedItemPosition = position;
         internal void Select(int position, bool notify)
@@ -179,12 +116,10 @@ namespace Android.Widget
             var view = SelectedView;
             if (position >= 0 && position < Count)
             {
-                itemSelectedListener?.OnItemSelected(this, view, position, GetItemIdAtPosition(position));
                 ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, view, position, GetItemIdAtPosition(position)));
             }
             else
             {
-                itemSelectedListener?.OnNothingSelected(this);
                 NothingSelected?.Invoke(this, new NothingSelectedEventArgs(this));
             }
         }
@@ -195,10 +130,6 @@ namespace Android.Widget
         public event EventHandler<NothingSelectedEventArgs> NothingSelected;
         public IOnItemClickListener OnItemClickListener { get; set; }
         public IOnItemLongClickListener OnItemLongClickListener { get; set; }
-        IOnItemSelectedListener itemSelectedListener;
-        public IOnItemSelectedListener OnItemSelectedListener { get => itemSelectedListener; set => itemSelectedListener = value; }
-        internal bool HasItemClick => ItemClick != null || OnItemClickListener != null;
-        internal bool HasItemLongClick => ItemLongClick != null || OnItemLongClickListener != null;
 
         public virtual bool PerformItemClick(View view, int position, long id)
         {
@@ -218,11 +149,6 @@ namespace Android.Widget
 
         public interface IOnItemClickListener : IJavaObject { void OnItemClick(AdapterView parent, View view, int position, long id); }
         public interface IOnItemLongClickListener : IJavaObject { bool OnItemLongClick(AdapterView parent, View view, int position, long id); }
-        public interface IOnItemSelectedListener : IJavaObject
-        {
-            void OnItemSelected(AdapterView parent, View view, int position, long id);
-            void OnNothingSelected(AdapterView parent);
-        }
 
         public class ItemClickEventArgs : EventArgs
         {
@@ -260,58 +186,37 @@ namespace Android.Widget
             readonly AdapterView view;
             public Observer(AdapterView view) { this.view = view; }
             public override void OnChanged() => view.Stale = true;
-            public override void OnInvalidated() => view.Stale = true;
         }
     }
 
     public abstract class AdapterView<T> : AdapterView where T : class, IAdapter
     {
-        protected AdapterView(Context context) : base(context) { }
         protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public virtual T Adapter { get => (T)RawAdapter; set => SetRawAdapter(value); }
     }
 
     public abstract class AbsListView : AdapterView<IListAdapter>
     {
-        protected AbsListView(Context context) : base(context) { }
         protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected AbsListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public void SmoothScrollToPosition(int position) { }
 
         public new class LayoutParams : ViewGroup.LayoutParams
         {
             public LayoutParams(int w, int h) : base(w, h) { }
-            public LayoutParams(int w, int h, int viewType) : base(w, h) { }
-            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
         }
     }
 
     public class ListView : AbsListView
     {
-        public ListView(Context context) : base(context) { }
         public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
-        protected ListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public int DividerHeight { get; set; }
-        public void SetSelectionFromTop(int position, int y) => SetSelection(position);
     }
 
     public class GridView : AbsListView
     {
-        public GridView(Context context) : base(context) { }
         public GridView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public GridView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
-        protected GridView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public int NumColumns { get; set; } = 1;
-        public void SetNumColumns(int numColumns) => NumColumns = numColumns;
     }
 
     public abstract class AbsSpinner : AdapterView<ISpinnerAdapter>
     {
-        protected AbsSpinner(Context context) : base(context) { }
         protected AbsSpinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
         // A new adapter selects its first item; the listener hears of it on the next layout, as on Android.
         internal override void OnAdapterSet()
@@ -320,18 +225,12 @@ namespace Android.Widget
             Device.RunOnUi(FireSelected);
         }
         public override void SetSelection(int position) => Select(position, true);
-        public void SetSelection(int position, bool animate) => SetSelection(position);
         internal override View RowView(int position) => ((ISpinnerAdapter)RawAdapter).GetDropDownView(position, null, this);
     }
 
     public class Spinner : AbsSpinner
     {
-        public Spinner(Context context) : base(context) { Clickable = true; }
         public Spinner(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; }
-        public Spinner(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
-        public string Prompt { get; set; }
-        public int DropDownWidth { get; set; }
-        public void SetPopupBackgroundResource(int resId) { }
     }
 }
 
@@ -340,6 +239,5 @@ namespace Android.Database
     public abstract class DataSetObserver : Java.Lang.Object
     {
         public virtual void OnChanged() { }
-        public virtual void OnInvalidated() { }
     }
 }
