@@ -3,14 +3,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Android.Runtime;
 using AndroidStub;
 
 namespace Android.OS
 {
-    public interface IParcelable : IJavaObject { }
-
-    public sealed class Bundle : Java.Lang.Object, IParcelable
+    public sealed class Bundle : Java.Lang.Object
     {
         readonly Dictionary<string, object> map = new Dictionary<string, object>();
         public Bundle() { }
