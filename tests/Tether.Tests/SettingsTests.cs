@@ -132,9 +132,9 @@ namespace Tether.Tests
 
             int ticket = TestServer.Read<Tether.TetherWebAPI_GetTicket_Result>(DataLogic.GetTicket()).UT_ID;
             using (var http = new HttpClient()) Assert.True(http.PostAsync(TestServer.Url + "support/Tickets/" + ticket + "/Update your app", null).Result.IsSuccessStatusCode);
-            Device.Run("type txtFeedbackReplyBody Which version?");
+            Device.Run("type txtFeedbackReplyBody Which version? #2");
             Device.Run("tap btnSendFeedbackReply");
-            Assert.Matches("(?s)\"Me\".*\"It stops when I tap play\".*\"Tether Support\".*\"Update your app\".*\"Me\".*\"Which version\\?\"", Device.Run("screen"));
+            Assert.Matches("(?s)\"Me\".*\"It stops when I tap play\".*\"Tether Support\".*\"Update your app\".*\"Me\".*\"Which version\\? #2\"", Device.Run("screen"));
             var details = TestServer.Read<List<Tether.TetherWebAPI_GetTicketDetails_Result>>(DataLogic.GetTicketDetails(ticket));
             Assert.Equal(4, details.Single(d => d.UTD_Sender == "Tether Support").Fk_Users_TicketsStatus);
 

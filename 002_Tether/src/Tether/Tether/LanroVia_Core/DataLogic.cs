@@ -58,7 +58,7 @@ namespace me.lanrovia
             try
             {
                 object obj = null;
-                string apiURLWithQueryString = clsUserMetaData.strUrlPath + string.Format("api/Playlists/{0}/{1}", clsUserMetaData.iServerUserID, playlistName);
+                string apiURLWithQueryString = clsUserMetaData.strUrlPath + string.Format("api/Playlists/{0}/{1}", clsUserMetaData.iServerUserID, Uri.EscapeDataString(playlistName));
                 ApiServiceHandler _httpService = new ApiServiceHandler();
                 return _httpService.Post(apiURLWithQueryString, obj);
             }
@@ -73,7 +73,7 @@ namespace me.lanrovia
             try
             {
                 object obj = null;
-                string apiURLWithQueryString = clsUserMetaData.strUrlPath + string.Format("api/Playlists/{0}/{1}/{2}", clsUserMetaData.iServerUserID, playlistID, playlistName);
+                string apiURLWithQueryString = clsUserMetaData.strUrlPath + string.Format("api/Playlists/{0}/{1}/{2}", clsUserMetaData.iServerUserID, playlistID, Uri.EscapeDataString(playlistName));
                 ApiServiceHandler _httpService = new ApiServiceHandler();
                 return _httpService.Put(apiURLWithQueryString, obj);
             }
@@ -146,7 +146,7 @@ namespace me.lanrovia
             try
             {
                 object obj = null;
-                string apiURLWithQueryString = clsUserMetaData.strUrlPath + string.Format("api/Playlists/{0}/Songs/{1}/Name/{2}", clsUserMetaData.iServerUserID, songId, name);
+                string apiURLWithQueryString = clsUserMetaData.strUrlPath + string.Format("api/Playlists/{0}/Songs/{1}/Name/{2}", clsUserMetaData.iServerUserID, songId, Uri.EscapeDataString(name));
                 ApiServiceHandler _httpService = new ApiServiceHandler();
                 return _httpService.Put(apiURLWithQueryString, obj);
             }
@@ -234,7 +234,7 @@ namespace me.lanrovia
             try
             {
                 object obj = null;
-                string apiURLWithQueryString = clsUserMetaData.strUrlPath + string.Format("api/Tickets/{0}/{1}/{2}", clsUserMetaData.iServerUserID, ticketid, message);
+                string apiURLWithQueryString = clsUserMetaData.strUrlPath + string.Format("api/Tickets/{0}/{1}/{2}", clsUserMetaData.iServerUserID, ticketid, Uri.EscapeDataString(message));
                 ApiServiceHandler _httpService = new ApiServiceHandler();
                 return _httpService.Post(apiURLWithQueryString, obj);
             }
@@ -744,7 +744,7 @@ namespace me.lanrovia
         {
             try
             {
-                string apiURLWithQueryString = clsUserMetaData.strUrlPath + string.Format("api/IdentifiedSongs/{0}/GetDozzanData/{1}", clsUserMetaData.iServerUserID, term);
+                string apiURLWithQueryString = clsUserMetaData.strUrlPath + string.Format("api/IdentifiedSongs/{0}/GetDozzanData/{1}", clsUserMetaData.iServerUserID, Uri.EscapeDataString(term));
                 ApiServiceHandler _httpService = new ApiServiceHandler();
                 return _httpService.Get(apiURLWithQueryString);
             }
