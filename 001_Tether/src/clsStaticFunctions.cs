@@ -70,8 +70,8 @@ namespace me.lanrovia.tether
                 Activity activity = context as Activity;
                 if (activity == null)
                 {
-                    //No window to hold a dialog (e.g. Application.Context from a background task).
-                    Toast.MakeText(context, strMessage, ToastLength.Long).Show();
+                    //No window to hold a dialog (e.g. Application.Context from a background task): a toast, made on the UI thread.
+                    Application.SynchronizationContext.Post(_ => Toast.MakeText(context, strMessage, ToastLength.Long).Show(), null);
                     return;
                 }
                 activity.RunOnUiThread(() =>

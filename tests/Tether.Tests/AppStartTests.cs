@@ -52,6 +52,29 @@ namespace Tether.Tests
         }
 
         [Fact]
+        public void ClosedScreensLeaveNoReceiverOrAnimation()
+        {
+            SignIn(TestServer.NewFolder());
+            Device.Run("tap btnmenu");
+            Device.Run("tap flyout_setting");
+            Device.Run("tap settings_feedback");
+            Device.Run("back");
+            Assert.Equal(System.Net.HttpStatusCode.OK, me.lanrovia.DataLogic.AddTicket(new TicketModel { Subject = "Crash", CategoryId = 1 }).StatusCode);
+            foreach (string row in new[] { "settings_feedback", "settings_profile" })
+            {
+                Device.Run("tap " + row);
+                Device.Run("back");
+            }
+            Assert.Equal("Settings", Device.Top.GetType().Name);
+            Device.Run("back");
+            Device.Run("back");
+            Assert.Empty(Device.Activities);
+            Assert.False(clsStaticFunctions.animSongID.IsRunning);
+            Assert.DoesNotContain("leaked receiver", Device.Run("log"));
+            Device.Stop();
+        }
+
+        [Fact]
         public void FlyoutRowOpensItsScreen()
         {
             SignIn(TestServer.NewFolder());

@@ -68,8 +68,9 @@ namespace Tether.Tests
             Device.Run("row livearchive_listView_events 1 btnlivearchivecell_play");
             Device.Run("menu livearchivepopupmenu_additem");
             Assert.Contains("toast: Sorry!! Your purchase was not completed.", Device.Run("log"));
-            Device.Run("back");
-            Device.Run("back");
+            Device.Run("tap btnActionBarMenu");
+            Assert.Equal("Home", Device.Top.GetType().Name);
+            Assert.DoesNotContain(Device.Activities, a => a.GetType().Name == "LiveArchiveDetails");
             Device.Run("tap btnImgBottom");
             Device.Run("row musicwall_gridMusicWallItems 2");
             Assert.Contains("@lstPlaylist (0 rows)", Device.Run("screen"));

@@ -77,6 +77,37 @@ namespace Tether.Tests
             AssertInStep(road.UserPlaylistExternalID);
         }
 
+        [Fact]
+        public void ServerSongsMapInAndARefusedCopyCopiesNothing()
+        {
+            TestServer.SignInSocial();
+            var playLists = clsStaticFunctions.db._PlayListDB;
+            playLists.mapPlayList();
+            playLists.InsertPlayList("Road");
+            PlayLists road = playLists.SelectPlayListsUserCreated().Single();
+            playLists.InsertPlayListItem(road.UserPlaylistLocalID, road.UserPlaylistExternalID, "First", "", "https://www.youtube.com/watch?v=aaa", "Album", "Artist", true, "img");
+
+            // another phone adds two songs: mapList takes them in after the one here, with their names and covers
+            foreach (string name in new[] { "Second", "Third" })
+                TestServer.Read<long>(DataLogic.AddSong(road.UserPlaylistExternalID, new SongModel { Name = name, ServerPath = "https://www.youtube.com/watch?v=" + name, LocalPath = "", ImageUrl = "img" + name }));
+            playLists.mapList(road.UserPlaylistLocalID);
+            List<PlayListItems> items = playLists.SelectPlayListItems(road.UserPlaylistExternalID);
+            Assert.Equal(new[] { "First", "Second", "Third" }, items.Select(i => i.UPDetail_SongName).ToArray());
+            Assert.Equal("imgThird", items[2].UPDetail_ImageURL);
+            Assert.Equal(3, items.Select(i => i.UPDetail_Order).Distinct().Count());
+
+            // a copy whose new playlist the server refuses copies nothing, not even into the newest playlist
+            playLists.InsertPlayList("Gym");
+            PlayLists gym = playLists.SelectPlayListsUserCreated().Single(p => p.UserPlaylist_Name == "Gym");
+            playLists.CopyPlayList(road.UserPlaylistLocalID, " ");
+            Assert.Empty(playLists.SelectPlayListItems(gym.UserPlaylistExternalID));
+
+            // the server's playlist is emptied elsewhere: the next sign-in's map empties it here too
+            foreach (PlayListItems item in items) DataLogic.DeleteSong(item.UPDetail_ExternalID);
+            playLists.mapPlayList();
+            Assert.Empty(playLists.SelectPlayListItems(road.UserPlaylistExternalID));
+        }
+
         static void AssertInStep(long externalPlaylistId, params string[] songs)
         {
             var local = clsStaticFunctions.db._PlayListDB.SelectPlayListItems(externalPlaylistId);

@@ -84,7 +84,7 @@ namespace Tether.Tests
             Run("button OK", "back", "row musicwall_gridMusicWallItems 4");
             Assert.Matches("(?s)row 0:.*\"song_b.mp3\".*row 1:.*\"song_a.mp3\"", Device.Run("screen"));
 
-            Device.Run("drag lstPlaylist 1 0");
+            Device.Run("drag lstPlaylist 0 1.8"); // dropped low on row 1: under it
             Assert.Matches("(?s)row 0:.*\"song_a.mp3\".*row 1:.*\"song_b.mp3\"", Device.Run("screen"));
             Run("row lstPlaylist 0 btnPlayListMenu", "menu menuRename", "type txtPlayListItemName song_b.mp3", "tap btnSavePlayList");
             Assert.Contains("toast: Item Name Already Exist", Device.Run("log"));
@@ -155,6 +155,9 @@ namespace Tether.Tests
 
             // the server's message that the file is ready
             long id = me.lanrovia.tether.clsStaticFunctions.db.con.Table<me.lanrovia.tether.DB.Tables.PlayListItems>().First(i => i.UPDetail_LocalPath == "Pending").UPDetail_ExternalID;
+            // a download that fails leaves the song ready for download again
+            Run("back", "push type=buy_not message=Ready subject=Tether pldata={\"UPDetail_ID\":" + id + ",\"UPDetail_ServerPath\":\"" + TestServer.Url + "missing/content101.mp3\"}");
+            Assert.Contains("@txtSingerName \"Ready for download\"", Run("row musicwall_gridMusicWallItems 2", "row lstPlaylist 0", "screen"));
             Run("back", "push type=buy_not message=Ready subject=Tether pldata={\"UPDetail_ID\":" + id + ",\"UPDetail_ServerPath\":\"" + TestServer.Url + "media/content101.mp3\"}");
             Assert.Contains("@txtSingerName \"Ready for download\"", Run("row musicwall_gridMusicWallItems 2", "screen"));
             Device.Run("row lstPlaylist 0");

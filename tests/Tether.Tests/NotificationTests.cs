@@ -29,11 +29,14 @@ namespace Tether.Tests
         {
             PlayerTests.SignInWithMusicFiles();
             Device.Run("push message=New songs this week subject=Tether");
+            Device.Run("push message=Charts updated subject=Tether");
             Assert.Contains("notification: Tether - New songs this week", Device.Run("log"));
             int before = Device.Activities.Count;
-            Device.Run("notification");
+            Device.Run("notification 1");
             Assert.Equal("Home", Device.Top.GetType().Name);
             Assert.Equal(before + 1, Device.Activities.Count);
+            Device.Run("notification 2");
+            Assert.Equal(before + 2, Device.Activities.Count);
             Device.Stop();
         }
     }

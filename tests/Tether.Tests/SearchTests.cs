@@ -100,6 +100,10 @@ namespace Tether.Tests
             Device.Run("row lstYouTubeSearch 0 btnSongMenu");
             Device.Run("menu action_options_share");
             Assert.Contains("intent: chooser \"Share via\": android.intent.action.SEND type=text/plain subject=Amr Diab - Nour El Ain text=https://www.youtube.com/watch?v=TtSong00002", Device.Run("log"));
+            Device.Run("tap tabDozzan");
+            Device.Run("row lstDozzanSearch 0 btnMenu");
+            Device.Run("menu share");
+            Assert.Contains("subject=نور العين text=نور العين - عمرو دياب", Device.Run("log"));
             Device.Stop();
         }
 
@@ -119,6 +123,13 @@ namespace Tether.Tests
             Device.Run("tap tabDozzan");
             Assert.Contains("@lstDozzanSearch (0 rows)", Device.Run("screen"));
             Assert.DoesNotContain("alert:", Device.Run("log"));
+
+            // with no network the search fails and its progress dialog goes away
+            Device.Run("back");
+            Device.Run("network off");
+            Device.Run("button OK");
+            Device.Run("ime txtsearch search");
+            Assert.DoesNotContain("Searching. Please wait...", Device.Run("screen"));
             Device.Stop();
         }
     }

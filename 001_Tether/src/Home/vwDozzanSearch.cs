@@ -155,6 +155,8 @@ namespace me.lanrovia.tether.Home
 					TextView txtSongDesc = view.FindViewById<TextView> (Resource.Id.txtSongDesc);
 					if (item.performer_name_ar != null)
 						txtSongDesc.Text = item.performer_name_ar;
+					else
+						txtSongDesc.Text = "";
 
 					ImageView imgPlayListItemCover = view.FindViewById<ImageView> (Resource.Id.imgPlayListItemCover);
 					ImageButton btnPlayListItem = view.FindViewById<ImageButton> (Resource.Id.btnPlayListItem);
@@ -264,6 +266,7 @@ namespace me.lanrovia.tether.Home
 					intent.SetType ("text/plain");
 					intent.AddFlags (ActivityFlags.ClearWhenTaskReset);
 					intent.PutExtra (Intent.ExtraSubject, item.track_name_ar);
+					intent.PutExtra (Intent.ExtraText, item.track_name_ar + " - " + item.performer_name_ar);
 					clsStaticFunctions.sliding.StartActivity (Intent.CreateChooser (intent, "Share via"));
 				} catch (Exception e) {
 					Xamarin.Insights.Report (e);

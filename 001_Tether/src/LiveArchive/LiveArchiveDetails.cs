@@ -391,6 +391,7 @@ namespace me.lanrovia.tether.LiveArchive
                         player.Release();
                         Intent intent = new Intent(this.ApplicationContext, typeof(me.lanrovia.tether.Home.Home));
                         this.StartActivity(intent);
+                        this.Finish();
                     };
 
 
@@ -431,6 +432,9 @@ namespace me.lanrovia.tether.LiveArchive
                     txtTitlePrev.SetTextColor(Color.White);
                     txtArtistPrev.SetTextColor(Color.White);
                 }
+                vwCurrentPlaying = null;
+                iCurrentPlayingIndex = -1;
+                player.Reset();
             }
             catch (System.Exception ex)
             {
@@ -546,6 +550,8 @@ namespace me.lanrovia.tether.LiveArchive
         protected override void OnDestroy()
         {
             base.OnDestroy();
+            if (!bIsFinish && player != null)
+                player.Release();
             this.Finish();
             GC.Collect();
         }

@@ -163,6 +163,7 @@ namespace me.lanrovia.tether.LiveArchive
 			{
 				Xamarin.Insights.Report(e);
 				DataLogic.InsertError ("ArchiveSubDetails", "FillList", e.Message + "---" + e.InnerException);
+				clsStaticFunctions.DisplayAlertDialog(this,"Sorry!! Something went wrong!! Please try again later.");
 			}
 		}
 

@@ -390,7 +390,7 @@ namespace me.lanrovia.tether.LiveArchive
 
                         textView.Text = result.ArchiveSubList_DisplayName;
                         var progressBar = convertView1.FindViewById<ProgressBar>(Resource.Id.pbArchiveSub);
-                        DiskCacheUtils.RemoveFromCache(result.ArchiveSubList_DisplayName, imageLoader.DiskCache);
+                        DiskCacheUtils.RemoveFromCache(result.ArchiveSubList_ImageURL, imageLoader.DiskCache);
 
                         if (Tether.clsUserMetaData.IsSubscriped == false)
                         {

@@ -9,6 +9,7 @@ namespace Android.Animation
         public long StartDelay { get; set; }
         public bool IsRunning { get; protected set; }
         public virtual void Start() => IsRunning = true;
+        public virtual void Cancel() => IsRunning = false;
         public event EventHandler AnimationRepeat;
     }
 

@@ -110,6 +110,8 @@ namespace Android.App
         public Application() { }
         // The application context of the running app.
         public static Context Context => Device.App;
+        // Posts onto the UI queue, as Xamarin.Android's main-looper context does.
+        public static System.Threading.SynchronizationContext SynchronizationContext => Device.UiSynchronizationContext;
     }
 
     public enum Result { Canceled = 0, Ok = -1 }

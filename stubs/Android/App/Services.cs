@@ -1,5 +1,6 @@
 // Stands in for Android.App services, notifications and the manifest attributes (Mono.Android).
 using System;
+using System.Collections.Generic;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;
@@ -38,14 +39,32 @@ namespace Android.App
     [Flags]
     public enum StartCommandFlags { }
 
+    // As on a phone: asked again for the same request code and activity, GetActivity hands back the first one (with
+    // its extras), and a one-shot one opens once.
     public class PendingIntent : Java.Lang.Object
     {
-        PendingIntent(Intent intent, bool activity) { Intent = intent; IsActivity = activity; }
+        static readonly List<PendingIntent> live = new List<PendingIntent>();
+        readonly int requestCode;
+        readonly bool oneShot;
+        PendingIntent(Intent intent, bool activity, int requestCode, bool oneShot) { Intent = intent; IsActivity = activity; this.requestCode = requestCode; this.oneShot = oneShot; }
         internal Intent Intent { get; }
         internal bool IsActivity { get; }
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, [GeneratedEnum] PendingIntentFlags flags, Bundle options) => new PendingIntent(intent, true);
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, [GeneratedEnum] PendingIntentFlags flags, Bundle options)
+        {
+            lock (live)
+            {
+                var same = live.Find(p => p.requestCode == requestCode && p.Intent.ComponentType == intent.ComponentType);
+                if (same != null) return same;
+                var created = new PendingIntent(intent, true, requestCode, flags.HasFlag(PendingIntentFlags.OneShot));
+                live.Add(created);
+                return created;
+            }
+        }
+        internal static void Forget() { lock (live) live.Clear(); }
         public void Send()
         {
+            lock (live)
+                if (oneShot && !live.Remove(this)) { Device.AddLog("pending intent: cancelled"); return; }
             if (IsActivity) Application.Context.StartActivity(Intent);
             else if (Intent.ComponentType != null) Application.Context.StartService(Intent);
             else Application.Context.SendBroadcast(Intent);

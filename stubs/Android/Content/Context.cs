@@ -38,6 +38,7 @@ namespace Android.Content
         }
 
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => Device.RegisterReceiver(this, receiver, filter);
+        public virtual void UnregisterReceiver(BroadcastReceiver receiver) => Device.UnregisterReceiver(receiver);
         public virtual void SendBroadcast(Intent intent) => Device.Broadcast(intent);
 
         public virtual Java.Lang.Object GetSystemService(string name)

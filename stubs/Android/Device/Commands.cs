@@ -171,10 +171,10 @@ namespace AndroidStub
             return list.PerformItemLongClick(row, n, list.GetItemIdAtPosition(n)) ? "" : "nothing listens to a long tap on the rows of @" + args[0];
         }
 
-        // Long-taps row FROM (which starts the drag) and drops it over row TO.
+        // Long-taps row FROM (which starts the drag) and drops it over the middle of row TO, or at TO = 1.8 (rows down).
         static string Drag(string[] args)
         {
-            if (args.Length < 3 || !int.TryParse(args[1], out int from) || !int.TryParse(args[2], out int to)) return "usage: drag LIST-ID FROM TO";
+            if (args.Length < 3 || !int.TryParse(args[1], out int from) || !double.TryParse(args[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double to)) return "usage: drag LIST-ID FROM TO";
             CurrentDrag = null;
             string result = LongTap(new[] { args[0], args[1] });
             if (result != "") return result;
@@ -186,7 +186,7 @@ namespace AndroidStub
             while (target != null && !target.HasDragHandler) target = target.Parent as View;
             if (target == null) return "nothing listens to drops on @" + args[0];
             int h = RowOf(list, from)?.Height ?? 120;
-            float x = 10, y = to * h + h / 2f;
+            float x = 10, y = (float)(to == Math.Floor(to) ? to * h + h / 2f : to * h);
             foreach (var action in new[] { DragAction.Started, DragAction.Entered, DragAction.Location, DragAction.Drop, DragAction.Ended })
                 target.DispatchDrag(new DragEvent(action, action == DragAction.Started || action == DragAction.Ended ? 0 : x,
                     action == DragAction.Started || action == DragAction.Ended ? 0 : y, started.ClipData, started.LocalState));

@@ -28,7 +28,13 @@ namespace AndroidStub
         public static readonly System.Collections.Generic.Dictionary<string, string> Settings = new System.Collections.Generic.Dictionary<string, string>();
         public static event Action MediaEnded;
         public static string DataFolder { get; private set; } = Path.GetFullPath("device-data");
-        public static bool NetworkOn { get; set; } = true;
+        static bool networkOn = true;
+        // Off: the app's requests reach nothing, not even this machine.
+        public static bool NetworkOn
+        {
+            get => networkOn;
+            set { networkOn = value; System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:9", value); }
+        }
         public static Assembly AppAssembly { get; private set; }
         public static string[] FacebookAccount { get; set; } = DefaultFacebookAccount;
         public static Activity Top { get { lock (stack) return stack.LastOrDefault(); } }
@@ -64,7 +70,7 @@ namespace AndroidStub
             Environment.SetEnvironmentVariable("HOME", personal);
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", personal);
             // The phone's network reaches only this machine: other hosts go to a closed local port and fail.
-            System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:9", true);
+            NetworkOn = true;
             lock (Log) Log.Clear();
             AppAssembly = app;
             uiThread = Environment.CurrentManagedThreadId;
@@ -86,6 +92,7 @@ namespace AndroidStub
             lock (queue) queue.Clear();
             lock (receivers) receivers.Clear();
             lock (notifications) notifications.Clear();
+            PendingIntent.Forget();
             lock (windows) windows.Clear();
             lock (Log) Log.Clear();
             SharedPreferences.Forget();
@@ -131,6 +138,7 @@ namespace AndroidStub
         }
 
         static readonly UiContext uiContext = new UiContext();
+        internal static SynchronizationContext UiSynchronizationContext => uiContext;
         class UiContext : SynchronizationContext
         {
             int operations;
@@ -299,7 +307,9 @@ namespace AndroidStub
             Call(activity, "OnStop", activity.Stop);
             Call(activity, "OnDestroy", activity.Destroy);
             lock (windows) windows.RemoveAll(w => Owner(w) == activity);
-            lock (receivers) receivers.RemoveAll(r => r.Owner == activity);
+            // As on a phone: the receivers it left registered are dropped and reported as leaked.
+            lock (receivers)
+                if (receivers.RemoveAll(r => r.Owner == activity) > 0) AddLog("leaked receiver: " + activity.GetType().Name + " did not unregister it");
         }
 
         // Process.KillProcess / FinishAffinity: every activity goes, top first.
@@ -352,6 +362,7 @@ namespace AndroidStub
             return sticky;
         }
         static bool IsRegistered(BroadcastReceiver r) { lock (receivers) return receivers.Any(x => x.Receiver == r); }
+        internal static void UnregisterReceiver(BroadcastReceiver r) { lock (receivers) receivers.RemoveAll(x => x.Receiver == r); }
 
         internal static void Broadcast(Intent intent)
         {

@@ -77,6 +77,7 @@ namespace Android.Media
         string path;
         public void SetDataSource(string path) => this.path = path;
         public byte[] GetEmbeddedPicture() => null;
+        public void Release() => path = null;
         public string ExtractMetadata([GeneratedEnum] MetadataKey keyCode)
         {
             if (path == null || !System.IO.File.Exists(path)) return null;

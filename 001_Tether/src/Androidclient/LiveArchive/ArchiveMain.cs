@@ -235,6 +235,7 @@ namespace me.lanrovia.tether.LiveArchive
 			{
 				Insights.Report (ex);
 				DataLogic.InsertError ("ArchiveMain","FillGrid",ex.Message+"---"+ex.InnerException);						
+				clsStaticFunctions.DisplayAlertDialog (this, "Sorry!! Something went wrong!! Please try again later.");
 			}
 		}
 

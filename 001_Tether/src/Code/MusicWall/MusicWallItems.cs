@@ -133,11 +133,11 @@ namespace me.lanrovia.tether.MusicWall
             int lll = (int)mmm;
             if (lll > _iItemHeight / 2)
             {
-                iNewIndex = iLocalIndex;
+                iNewIndex = ++iLocalIndex;
             }
             else
             {
-                iNewIndex = iLocalIndex++;
+                iNewIndex = iLocalIndex;
             }
 
             return iNewIndex;
@@ -681,11 +681,17 @@ namespace me.lanrovia.tether.MusicWall
                             var localPath = System.IO.Path.Combine(folder, fileName);
 
                             WebClient client = new WebClient();
-                            client.DownloadFileAsync(new System.Uri(item.UPDetail_ServerPath), localPath);
                             clsStaticFunctions.db._PlayListDB.UpdatePlayListItemDownloadPath(item.UPDetail_ExternalID, item.UPDetail_ServerPath, "Downloading");
                             txtSingerName.Text = "Downloading ...";
                             client.DownloadFileCompleted += delegate(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
                             {
+                                client.Dispose();
+                                if (e.Error != null || e.Cancelled)
+                                {
+                                    clsStaticFunctions.db._PlayListDB.UpdatePlayListItemDownloadPath(item.UPDetail_ExternalID, item.UPDetail_ServerPath, "Download");
+                                    txtSingerName.Text = "Ready for download";
+                                    return;
+                                }
                                 clsStaticFunctions.db._PlayListDB.UpdatePlayListItemDownloadPath(item.UPDetail_ExternalID, item.UPDetail_ServerPath, localPath);
                                 txtSingerName.Text = item.UPDetail_ArtistName;
                                 btnPlay.Visibility = btnPlayListMenu.Visibility = ViewStates.Visible;
@@ -699,6 +705,7 @@ namespace me.lanrovia.tether.MusicWall
 
                                 main.lst = clsStaticFunctions.db._PlayListDB.SelectPlayListItems(main.iPlaylistID);
                             };
+                            client.DownloadFileAsync(new System.Uri(item.UPDetail_ServerPath), localPath);
                             return;
                         }
                         else if (item.UPDetail_LocalPath == "Downloading")

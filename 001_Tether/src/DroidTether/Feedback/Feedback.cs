@@ -129,6 +129,11 @@ namespace me.lanrovia.tether.Feedback
                 string feedbackBody = txtFeedbackBody.Text.Trim();
 
                 int selectedCategory = spinnerCategories.SelectedItemPosition;
+                if (spinnerCategories.Adapter == null)
+                {
+                    clsStaticFunctions.DisplayAlertDialog(this, "Sorry!! Something went wrong!! Please try again later.");
+                    return;
+                }
                 int id = ((SpinAdapter)spinnerCategories.Adapter).GetId(selectedCategory);
 
                 if (subject == "")
@@ -261,6 +266,7 @@ namespace me.lanrovia.tether.Feedback
                 base.OnDestroy();
                 Finish();
                 System.GC.Collect();
+                UnregisterReceiver(_broadcastReceiver);
             }
             catch (Exception ex)
             {
@@ -348,7 +354,7 @@ namespace me.lanrovia.tether.Feedback
             }
         }
 
-        public View getDropDownView(int position, View convertView, ViewGroup parent)
+        public override View GetDropDownView(int position, View convertView, ViewGroup parent)
         {
             try
             {

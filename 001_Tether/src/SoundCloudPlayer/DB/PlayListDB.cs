@@ -205,27 +205,27 @@ namespace me.lanrovia.tether.DB
 
                                 }
                             }
+                        }
 
 
-                            for (int i = 0; i < lstPlayListItems_Local.Count; i++)
+                        for (int i = 0; i < lstPlayListItems_Local.Count; i++)
+                        {
+                            bool bExist = false;
+                            for (int y = 0; y < lstWebUserPlaylistDetails.Count; y++)
                             {
-                                bool bExist = false;
-                                for (int y = 0; y < lstWebUserPlaylistDetails.Count; y++)
+                                if (lstPlayListItems_Local[i].UPDetail_ExternalID == lstWebUserPlaylistDetails[y].UPDetail_ID)
                                 {
-                                    if (lstPlayListItems_Local[i].UPDetail_ExternalID == lstWebUserPlaylistDetails[y].UPDetail_ID)
-                                    {
-                                        bExist = true;
-                                        break;
-                                    }
-                                }
-
-                                if (!bExist)
-                                {
-                                    DeletePlayListItem(lstPlayListItems_Local[i].UPDetail_LocalID);
+                                    bExist = true;
+                                    break;
                                 }
                             }
 
+                            if (!bExist)
+                            {
+                                DeletePlayListItem(lstPlayListItems_Local[i].UPDetail_LocalID);
+                            }
                         }
+
                     }
                 }
             }
@@ -279,17 +279,19 @@ namespace me.lanrovia.tether.DB
                         {
                             PlayListItems playItemDB = new PlayListItems();
                             playItemDB.UPDetail_ExternalID = lstWebUserPlaylistDetails[i].UPDetail_ID;
+                            playItemDB.UPDetail_SongName = lstWebUserPlaylistDetails[i].UPDetail_SongName;
+                            playItemDB.UPDetail_ImageURL = lstWebUserPlaylistDetails[i].UPDetail_ImageURL;
                             playItemDB.UPDetail_AlbumName = lstWebUserPlaylistDetails[i].UPDetail_AlbumName;
                             playItemDB.UPDetail_ArtistName = lstWebUserPlaylistDetails[i].UPDetail_ArtistName;
                             playItemDB.UPDetail_LocalPath = lstWebUserPlaylistDetails[i].UPDetail_LocalPath;
-                            playItemDB.UPDetail_Order = GetMaxPlayListItemsIndex(playlistid) + 1;
+                            playItemDB.UPDetail_Order = GetMaxPlayListItemsIndex((int)pl.UserPlaylistExternalID) + 1 + i;
                             playItemDB.UserPlaylistExternaID = lstWebUserPlaylistDetails[i].Fk_Users_UsersPlaylists;
                             playItemDB.UPDetail_ServerPath = lstWebUserPlaylistDetails[i].UPDetail_ServerPath;
                             playItemDB.UPDetail_AllowShare = lstWebUserPlaylistDetails[i].UPDetail_AllowShare;
                             songs[i] = playItemDB;
                         }
                     }
-                    List<PlayListItems> localPlaylist = SelectPlayListItems(playlistid);
+                    List<PlayListItems> localPlaylist = SelectPlayListItems(pl.UserPlaylistExternalID);
                     bool songexist = false;
 
                     for (int i = 0; i < songs.Length; ++i)
@@ -608,7 +610,7 @@ namespace me.lanrovia.tether.DB
             {
                 InsertPlayList(strNewPlayListName);
 
-                int id = clsStaticFunctions.db.con.Table<PlayLists>().OrderByDescending(PlayLists => PlayLists.UserPlaylistLocalID).First().UserPlaylistLocalID;
+                int id = SelectPlayListIdByName(strNewPlayListName);
                 PlayLists NewPlayList = clsStaticFunctions.db.con.Get<PlayLists>(id);
 
                 PlayLists OrgPlaylist = clsStaticFunctions.db.con.Get<PlayLists>(iPlayListID);

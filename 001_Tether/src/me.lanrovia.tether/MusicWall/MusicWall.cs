@@ -440,7 +440,7 @@ namespace me.lanrovia.tether.MusicWall
                         }
                         else if (item.UserPlaylist_Name == "PURCHASED")
                         {
-                            if (clsStaticFunctions.db._PlayListDB.SelectPlayListItems(item.UserPlaylistExternalID) != null &&
+                            if (clsStaticFunctions.db._PlayListDB.SelectPlayListItems(item.UserPlaylistExternalID) == null ||
                                 clsStaticFunctions.db._PlayListDB.SelectPlayListItems(item.UserPlaylistExternalID).Count == 0)
                             {
                                 imgCover.SetImageResource(Resource.Drawable.musicwall_purchase);
@@ -525,7 +525,7 @@ namespace me.lanrovia.tether.MusicWall
                 {
                     Xamarin.Insights.Report(ee);
                     DataLogic.InsertError("MusicWallSource", "GetView", ee.Message + "---" + ee.InnerException);
-                    return null;
+                    return convertView ?? new View(main);
                 }
             }
 
@@ -659,6 +659,8 @@ namespace me.lanrovia.tether.MusicWall
 
                             Task task = new Task(() =>
                             {
+                                try
+                                {
                                 SDCardStorages Storage = new SDCardStorages();
 
 
@@ -693,9 +695,16 @@ namespace me.lanrovia.tether.MusicWall
 
                                 Intent ActivityMusicWallItems2 = new Intent(main, typeof(MyLibrary));
                                 main.StartActivity(ActivityMusicWallItems2);
-
-
-                                main.progressDialog.Dismiss();
+                                }
+                                catch (Exception ee)
+                                {
+                                    Xamarin.Insights.Report(ee);
+                                    DataLogic.InsertError("MusicWallSource -- CellOnClickListener", "OnClick", ee.Message + "---" + ee.InnerException);
+                                }
+                                finally
+                                {
+                                    main.progressDialog.Dismiss();
+                                }
                             });
 
                             task.Start();

@@ -135,6 +135,10 @@ namespace me.lanrovia.tether.Home
 					{
 						txtSearchArtistName.Text=item.ArtistName;
 					}
+					else
+					{
+						txtSearchArtistName.Text="";
+					}
 					ImageView imgPlayListItemCover = v.FindViewById<ImageView> (Resource.Id.imgPlayListItemCover);
 					ImageButton imgBtnSoundCloudAddPlaylist = v.FindViewById<ImageButton> (Resource.Id.imgBtnSoundCloudAddPlaylist);
 					imageLoader.DisplayImage(item.Image, imgPlayListItemCover, options, new ImageLoadingListener(

@@ -739,8 +739,7 @@ namespace me.lanrovia.tether
                             }
                             catch (Java.Lang.IllegalStateException)
                             {
-                                mpSound.Reset();
-                                PlayerSeekBar.Progress = mpSound.CurrentPosition;
+                                continue;
                             }
                         }
 
@@ -1152,7 +1151,7 @@ namespace me.lanrovia.tether
                     }
                     item.AllowShare = true;
 
-                    if (item.youtubeLink != "" || item.SoundCloudDownloadURL != "")
+                    if (!string.IsNullOrEmpty(item.youtubeLink) || !string.IsNullOrEmpty(item.SoundCloudDownloadURL))
                     {
                         lstSongs.Add(item);
                     }
@@ -1978,7 +1977,7 @@ namespace me.lanrovia.tether
 
                     if (!bIsHistory)
                     {
-                        clsStaticFunctions.db._PlayListDB.InsertHistoryItem(currentSong.SongName, currentSong.LocalPath, currentSong.youtubeLink == "" ? (string.IsNullOrEmpty(currentSong.SoundCloudDownloadURL) ? currentSong.BeatPortPreviewURL ?? "" : currentSong.SoundCloudDownloadURL) : currentSong.youtubeLink, currentSong.AlbumName, currentSong.ArtistName, false, currentSong.ImageUrl);
+                        clsStaticFunctions.db._PlayListDB.InsertHistoryItem(currentSong.SongName, currentSong.LocalPath, string.IsNullOrEmpty(currentSong.youtubeLink) ? (string.IsNullOrEmpty(currentSong.SoundCloudDownloadURL) ? currentSong.BeatPortPreviewURL ?? "" : currentSong.SoundCloudDownloadURL) : currentSong.youtubeLink, currentSong.AlbumName, currentSong.ArtistName, false, currentSong.ImageUrl);
                     }
 
                     ImageView vwCurrent = currentSong.img;
@@ -2034,7 +2033,8 @@ namespace me.lanrovia.tether
 
                     imgTether.Visibility = ViewStates.Invisible;
 
-                    YouTubePlayer.Pause();
+                    if (YouTubePlayer != null)
+                        YouTubePlayer.Pause();
                     vidLocal.Pause();
                     mpSound.Reset();
 
@@ -2237,6 +2237,8 @@ namespace me.lanrovia.tether
             base.OnDestroy();
             bActivityRunning = false;
             YouTubePlayer = null;
+            if (mpSound != null)
+                mpSound.Release();
             Finish();
             GC.Collect();
         }
@@ -2553,7 +2555,7 @@ namespace me.lanrovia.tether
 
                         clsStaticFunctions.db._PlayListDB.InsertPlayListItem(pl.UserPlaylistLocalID, pl.UserPlaylistExternalID, main.lblSongName.Text,
                                                                               main.lstSongs[main.iCurrentPlayingIndex].LocalPath == null ? "" : main.lstSongs[main.iCurrentPlayingIndex].LocalPath,
-                                                                              main.lstSongs[main.iCurrentPlayingIndex].youtubeLink == "" ? main.lstSongs[main.iCurrentPlayingIndex].SoundCloudDownloadURL : main.lstSongs[main.iCurrentPlayingIndex].youtubeLink, 
+                                                                              string.IsNullOrEmpty(main.lstSongs[main.iCurrentPlayingIndex].youtubeLink) ? main.lstSongs[main.iCurrentPlayingIndex].SoundCloudDownloadURL : main.lstSongs[main.iCurrentPlayingIndex].youtubeLink, 
                                                                               main.lblAlbumName.Text,
                                                                               main.lblArtistName.Text,
                                                                               main.lstSongs[main.iCurrentPlayingIndex].AllowShare,

@@ -121,11 +121,12 @@ namespace me.lanrovia.tether.SDCardStorage
             ResourceImage = 0;
             MetadataImage = null;
             DescriptionMetaData = null;
+            MediaMetadataRetriever metaDataRetreiver = null;
             try
             {
                 if (_fileType.ToLower() == "file")
                 {
-                    MediaMetadataRetriever metaDataRetreiver = new MediaMetadataRetriever();
+                    metaDataRetreiver = new MediaMetadataRetriever();
 
                     metaDataRetreiver.SetDataSource(strItemPath);
 
@@ -164,8 +165,16 @@ namespace me.lanrovia.tether.SDCardStorage
                     DescriptionMetaData = "Path: " + strItemPath;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ResourceImage = GetMimeType(strItemPath) == "audio" ? Resource.Drawable.Music_Icon : Resource.Drawable.Movie_Icon;
+                Xamarin.Insights.Report(ex);
+                DataLogic.InsertError("FileListItemAdapter", "GetItemMetadata", ex.Message + "---" + ex.InnerException);
+            }
+            finally
+            {
+                if (metaDataRetreiver != null)
+                    metaDataRetreiver.Release();
             }
 
             return;

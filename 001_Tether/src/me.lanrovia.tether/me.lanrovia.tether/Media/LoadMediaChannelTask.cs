@@ -111,8 +111,8 @@ namespace me.lanrovia.tether.Media
                                 webClient.Headers.Add(headerCollection);
 
                                 var uri = new Uri(channelsServer[i].Logo);
-                                webClient.DownloadFileAsync(uri, localPath);
                                 webClient.DownloadFileCompleted += wcDownloadUpdateChannel_DownloadFileCompleted;
+                                webClient.DownloadFileAsync(uri, localPath);
                             }
                         }
                     }
@@ -130,11 +130,11 @@ namespace me.lanrovia.tether.Media
                         headerCollection.Add("ServerIndex", i.ToString());
                         headerCollection.Add("localPath", localPath);
                         webClient.Headers.Add(headerCollection);
-                        string logoUrl = channelsServer[i].Logo.Replace("\\", "//");
+                        string logoUrl = channelsServer[i].Logo.Replace("\\", "/");
                         var uri = new Uri(logoUrl);
+                        webClient.DownloadFileCompleted += wcDownloadNewChannel_DownloadFileCompleted;
                         webClient.DownloadFileAsync(uri, localPath);
 
-                        webClient.DownloadFileCompleted += wcDownloadNewChannel_DownloadFileCompleted;
                     }
                 }
                 return null;
@@ -155,6 +155,7 @@ namespace me.lanrovia.tether.Media
                 headerCollection = (sender as WebClient).Headers;
                 int ServerIndex = Int32.Parse(headerCollection.GetValues("ServerIndex")[0]);
                 string localPath = headerCollection.GetValues("localPath")[0];
+                (sender as WebClient).Dispose();
                 StringBuilder sb = new StringBuilder();
 
                 using (MD5 md5 = MD5.Create())
@@ -197,6 +198,7 @@ namespace me.lanrovia.tether.Media
                 int ServerIndex = Int32.Parse(headerCollection.GetValues("ServerIndex")[0]);
                 int LocalID = Int32.Parse(headerCollection.GetValues("LocalID")[0]);
                 string localPath = headerCollection.GetValues("localPath")[0];
+                (sender as WebClient).Dispose();
 
                 StringBuilder sb = new StringBuilder();
 

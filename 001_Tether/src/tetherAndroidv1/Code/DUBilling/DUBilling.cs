@@ -84,6 +84,9 @@ namespace me.lanrovia.tether.DUBilling
                     case System.Net.HttpStatusCode.UpgradeRequired:
                         clsStaticFunctions.DisplayAlertDialog(this, "Please update your application to most recent version.");
                         break;
+                    default:
+                        clsStaticFunctions.DisplayAlertDialog(this, "Sorry!! Something went wrong!! Please try again later.");
+                        break;
                 }
 
                 int userID = clsUserMetaData.iLocalUserID;

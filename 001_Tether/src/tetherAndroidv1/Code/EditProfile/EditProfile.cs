@@ -561,7 +561,8 @@ namespace me.lanrovia.tether.EditProfile
         {
             try
             {
-                httpclient = new HttpClient();
+                if (httpclient == null)
+                    httpclient = new HttpClient();
                 System.Uri uri = new System.Uri(_ImageUrl);
                 byte[] imageBytes = null;
                 imageBytes = await httpclient.GetByteArrayAsync(uri);
@@ -593,6 +594,7 @@ namespace me.lanrovia.tether.EditProfile
                 base.OnDestroy();
                 this.Finish();
                 GC.Collect();
+                this.UnregisterReceiver(_broadcastReceiver);
             }
             catch (Exception ex)
             {

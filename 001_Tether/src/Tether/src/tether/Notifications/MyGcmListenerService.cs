@@ -81,7 +81,7 @@ namespace me.lanrovia.tether.Notifications
 					Insights.Report(ex);
 					DataLogic.InsertError("clsStaticFunctions", "NotificationRedirector",ex.Message + "---" + ex.InnerException);
 				}
-				var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot, data);
+				var pendingIntent = PendingIntent.GetActivity(this, (int)(DateTime.Now.TimeOfDay.Ticks / TimeSpan.TicksPerMillisecond), intent, PendingIntentFlags.OneShot, data);
 				var notificationBuilder = new Notification.Builder(this)
 				.SetContentTitle(mySubject)
 					.SetContentText(message)

@@ -267,6 +267,8 @@ namespace me.lanrovia.tether.Home
 
                 Task searchTask = new Task(() =>
                                            {
+                                               try
+                                               {
                                                clsStaticFunctions.youTubeSearchResult = null;
                                                clsStaticFunctions.OnRadioSearchResult = null;
                                                clsStaticFunctions.DozzanSearchResult = null;
@@ -308,7 +310,16 @@ namespace me.lanrovia.tether.Home
                                                    clsStaticFunctions.iSlidingStripScreen = clsStaticFunctions.iSlidingStrip = 0;
                                                    StartActivity(new Intent(this, typeof(SlidingPager)));
                                                }
-                                               progressDialog.Dismiss();
+                                               }
+                                               catch (Exception ex)
+                                               {
+                                                   Xamarin.Insights.Report(ex);
+                                                   DataLogic.InsertError("Home", "Search", ex.Message + "---" + ex.InnerException);
+                                               }
+                                               finally
+                                               {
+                                                   progressDialog.Dismiss();
+                                               }
                                            });
                 searchTask.Start();
             }
@@ -950,6 +961,10 @@ namespace me.lanrovia.tether.Home
 
                 this.Finish();
                 System.GC.Collect();
+                clsStaticFunctions.animSongID.Cancel();
+                clsStaticFunctions.animSongID.Update -= Anim_Update;
+                clsStaticFunctions.animSongID.AnimationRepeat -= Anim_AnimationRepeat;
+                UnregisterReceiver(_broadcastReceiver);
             }
             catch (Exception ex)
             {

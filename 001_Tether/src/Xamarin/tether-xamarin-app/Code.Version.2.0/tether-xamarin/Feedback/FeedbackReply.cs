@@ -117,7 +117,7 @@ namespace me.lanrovia.tether.Feedback
         {
             try
             {
-                if(ticketID != "")
+                if(!string.IsNullOrEmpty(ticketID))
                 {
                     int isSuccessfull = 0;
                     HttpResponseMessage updateTicket = DataLogic.UpdateTicket(Int32.Parse(ticketID), 2);
@@ -278,13 +278,16 @@ namespace me.lanrovia.tether.Feedback
                     lblFeedbackSubject.Text = strTicketName;
                     FeedbackSource source = new FeedbackSource(this, feedbackReply);
                     lstFeedbackReply.Adapter = source;
-                    lstFeedbackReply.OnRefreshCompleted();
                 }
             }
             catch (Exception ex)
             {
                 Insights.Report(ex);
                 DataLogic.InsertError("FeedbackReply", "FillFeedbackReplyList", ex.Message + "---" + ex.InnerException);
+            }
+            finally
+            {
+                lstFeedbackReply.OnRefreshCompleted();
             }
 
         }
@@ -297,6 +300,7 @@ namespace me.lanrovia.tether.Feedback
                 base.OnDestroy();
                 Finish();
                 GC.Collect();
+                UnregisterReceiver(_broadcastReceiver);
             }
             catch (Exception ex)
             {

@@ -108,6 +108,9 @@ namespace me.lanrovia.tether.ChangePassword
 					case System.Net.HttpStatusCode.UpgradeRequired:
 						clsStaticFunctions.DisplayAlertDialog (this, "Please update your application to most recent version.");
 						break;
+					default:
+						clsStaticFunctions.DisplayAlertDialog (this, "Sorry!! Something went wrong!! Please try again later.");
+						break;
 					}
 				} 
 			} 

@@ -232,6 +232,7 @@ namespace me.lanrovia.tether.Charts
 					clsStaticFunctions.DisplayAlertDialog (this, "Please update your application to most recent version.");
 					break;
 				}
+				response.Dispose ();
 			} 
 			catch(Exception ex) 
 			{
