@@ -543,7 +543,7 @@ namespace me.lanrovia
             try
             {
                 string apiURLWithQueryString = clsUserMetaData.strUrlPath + string.Format("api/Errors/{0}", clsUserMetaData.iServerUserID);
-                ErrorModel user = new ErrorModel
+                ErrorModel error = new ErrorModel
                 {
                     IMEI = clsUserMetaData.strIEMI,
                     OsVersion = clsUserMetaData.strOS,
@@ -554,7 +554,7 @@ namespace me.lanrovia
                     MessageDetails = strMessage
                 };
                 ApiServiceHandler _httpService = new ApiServiceHandler();
-                _httpService.Post(apiURLWithQueryString, user);
+                _httpService.Post(apiURLWithQueryString, error);
             }
             catch (Exception ex)
             {
