@@ -528,8 +528,7 @@ namespace me.lanrovia.tether.EditProfile
         {
             try
             {
-                bool ret = Android.Util.Patterns.EmailAddress.Matcher(email).Matches();
-                return ret;
+                return Android.Util.Patterns.EmailAddress.Matcher(email).Matches();
             }
             catch (Exception ex)
             {

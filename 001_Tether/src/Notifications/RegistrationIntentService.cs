@@ -34,8 +34,7 @@ namespace me.lanrovia.tether.Notifications
 		{
 			try
 			{
-				var resources = Resources;
-				var senderID = resources.GetString(Resource.String.gcm_defaultSenderId);
+				var senderID = Resources.GetString(Resource.String.gcm_defaultSenderId);
 
 				Android.Util.Log.Info("RegistrationIntentService", "Calling InstanceID.GetToken");
 

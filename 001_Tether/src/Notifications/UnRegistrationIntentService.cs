@@ -22,8 +22,7 @@ namespace me.lanrovia.tether.Notifications
 			try
 			{
 				topicname = intent.Extras.GetString("topicname","");
-				var resources = Resources;
-				var senderID = resources.GetString(Resource.String.gcm_defaultSenderId);
+				var senderID = Resources.GetString(Resource.String.gcm_defaultSenderId);
 
 				Android.Util.Log.Info("UnRegistrationIntentService", "Calling InstanceID.GetToken");
 
