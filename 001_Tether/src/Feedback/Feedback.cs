@@ -160,17 +160,17 @@ namespace me.lanrovia.tether.Feedback
                     }
                 }
 
-                TicketModel obj = new TicketModel();
+                TicketModel objTicket = new TicketModel();
 
-                obj.Subject = subject;
-                obj.AppVersion = clsUserMetaData.strOS;
-                obj.Email = email;
-                obj.UserIp = "";
-                obj.CategoryId = id;
+                objTicket.Subject = subject;
+                objTicket.AppVersion = clsUserMetaData.strOS;
+                objTicket.Email = email;
+                objTicket.UserIp = "";
+                objTicket.CategoryId = id;
 
                 int ticket_id = 0;
 
-                HttpResponseMessage response = DataLogic.AddTicket(obj);
+                HttpResponseMessage response = DataLogic.AddTicket(objTicket);
 
                 switch (response.StatusCode)
                 {
