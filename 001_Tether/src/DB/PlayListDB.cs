@@ -1390,7 +1390,7 @@ namespace me.lanrovia.tether.DB
 
 
                 PlayListItems playItem = clsStaticFunctions.db.con.Get<PlayListItems>(iPlayListItemID);
-                int oldLocalPlaylistId = (int)playItem.UserPlaylistExternaID;
+                int oldExternalPlaylistId = (int)playItem.UserPlaylistExternaID;
 
                 var playListItemsOrder = from PlayListItem in clsStaticFunctions.db.con.Table<PlayListItems>()
                                          where PlayListItem.UserPlaylistExternaID == iNewPlayListExternalID
@@ -1433,7 +1433,7 @@ namespace me.lanrovia.tether.DB
                         id = Convert.ToInt64(externalID);
                         if (id != 0)
                         {
-                            PlayLists playlist = SelectPlayListByID(oldLocalPlaylistId);
+                            PlayLists playlist = SelectPlayListByID(oldExternalPlaylistId);
                             HttpResponseMessage httpMessage2 =
                             DataLogic.DeleteSong(playItem.UPDetail_ExternalID);
                             switch (httpMessage2.StatusCode)
@@ -1442,7 +1442,7 @@ namespace me.lanrovia.tether.DB
                                     {
                                         playItem.UPDetail_ExternalID = id;
                                         UpdatePlayListItem(playItem);
-                                        ReOrderPlayListItems(oldLocalPlaylistId);
+                                        ReOrderPlayListItems(oldExternalPlaylistId);
                                     }
                                     break;
                                 case HttpStatusCode.Unauthorized:
