@@ -126,12 +126,12 @@ namespace me.lanrovia.tether.MusicWall
             int iLocalIndex = newY / _iItemHeight;
             iLocalIndex = (iLocalIndex > lst.Count) ? lst.Count : iLocalIndex;
 
-            double ddd = (double)newY / (double)_iItemHeight;
-            double hhh = ddd - iLocalIndex;
-            double mmm = hhh * _iItemHeight;
+            double dRowPosition = (double)newY / (double)_iItemHeight;
+            double dRowFraction = dRowPosition - iLocalIndex;
+            double dOffsetInRow = dRowFraction * _iItemHeight;
 
-            int lll = (int)mmm;
-            if (lll > _iItemHeight / 2)
+            int iOffsetInRow = (int)dOffsetInRow;
+            if (iOffsetInRow > _iItemHeight / 2)
             {
                 iNewIndex = ++iLocalIndex;
             }
