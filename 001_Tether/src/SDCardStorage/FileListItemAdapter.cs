@@ -220,7 +220,7 @@ namespace me.lanrovia.tether.SDCardStorage
             {
                 try
                 {
-                    PopupMenu popup = new PopupMenu(main._context, (View)v);
+                    PopupMenu popup = new PopupMenu(main._context, v);
                     main.HandelPopupMenu(item, popup);
                 }
                 catch (System.Exception ex)
