@@ -76,12 +76,12 @@ namespace me.lanrovia.tether.SDCardStorage
                                 String mimetype = URLConnection.GuessContentTypeFromName(listFile[i].Path.ToString());
                                 if (mimetype != null && mimetype != "")
                                 {
-                                    Java.IO.File directory = listFile[i];
+                                    Java.IO.File file = listFile[i];
                                     String type = mimetype.Split('/')[0];
 
-                                    if (type.Equals("audio") && directory.ParentFile.Name.ToLower().Equals("music"))
+                                    if (type.Equals("audio") && file.ParentFile.Name.ToLower().Equals("music"))
                                     {
-                                        clsStaticFunctions.AudioFiles.Add(directory);
+                                        clsStaticFunctions.AudioFiles.Add(file);
                                     }
                                 }
                             }
