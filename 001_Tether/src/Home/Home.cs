@@ -412,7 +412,7 @@ namespace me.lanrovia.tether.Home
 
                 clsStaticFunctions.animSongID.Start();
                 View backView = new View(this);
-                ((ViewGroup)layoutMiddle).AddView(backView);
+                layoutMiddle.AddView(backView);
                 RelativeLayout.LayoutParams backLayout = new RelativeLayout.LayoutParams(System.Convert.ToInt32(Music.IntrinsicWidth * 1.5), System.Convert.ToInt32(Music.IntrinsicHeight * 1.5));
                 backView.SetBackgroundColor(Color.Blue);
                 backLayout.AddRule(LayoutRules.CenterHorizontal);
@@ -455,7 +455,7 @@ namespace me.lanrovia.tether.Home
                 leftTopTxt.Click += btnMedia_Click;
 
                 View backViewMedia = new View(this);
-                ((ViewGroup)layoutCircleLeftTop).AddView(backViewMedia);
+                layoutCircleLeftTop.AddView(backViewMedia);
                 RelativeLayout.LayoutParams backMediaLayout = new RelativeLayout.LayoutParams(System.Convert.ToInt32(LiveAndArchive.IntrinsicWidth * 1.5), System.Convert.ToInt32(LiveAndArchive.IntrinsicHeight * 1.5));
                 backViewMedia.SetBackgroundColor(Color.Blue);
                 backMediaLayout.AddRule(LayoutRules.CenterHorizontal);
@@ -496,7 +496,7 @@ namespace me.lanrovia.tether.Home
                 btnRightTopTxt.Click += btnCharts_Click;
 
                 View backView2 = new View(this);
-                ((ViewGroup)layoutCircleRightTop).AddView(backView2);
+                layoutCircleRightTop.AddView(backView2);
                 RelativeLayout.LayoutParams backView2Layout = new RelativeLayout.LayoutParams(System.Convert.ToInt32(Chart.IntrinsicWidth * 1.5), System.Convert.ToInt32(Chart.IntrinsicHeight * 1.5));
                 backView2.SetBackgroundColor(Color.Blue);
                 backView2Layout.AddRule(LayoutRules.CenterHorizontal);
@@ -536,7 +536,7 @@ namespace me.lanrovia.tether.Home
                 leftBottomTxt.Click += BtnArchives_Click;
 
                 View backView3 = new View(this);
-                ((ViewGroup)layoutCircleLeftBottom).AddView(backView3);
+                layoutCircleLeftBottom.AddView(backView3);
                 RelativeLayout.LayoutParams backView3Layout = new RelativeLayout.LayoutParams(System.Convert.ToInt32(Archive.IntrinsicWidth * 1.5), System.Convert.ToInt32(Archive.IntrinsicHeight * 1.5));
                 backView3.SetBackgroundColor(Color.Blue);
                 backView3Layout.AddRule(LayoutRules.CenterHorizontal);
@@ -576,7 +576,7 @@ namespace me.lanrovia.tether.Home
                 btnTxtBottom.Click += BtnMusicWall_Click;
 
                 View backViewBottom = new View(this);
-                ((ViewGroup)layoutCircleRightBottom).AddView(backViewBottom);
+                layoutCircleRightBottom.AddView(backViewBottom);
                 RelativeLayout.LayoutParams backBottomLayout = new RelativeLayout.LayoutParams(System.Convert.ToInt32(Meta.IntrinsicWidth * 1.5), System.Convert.ToInt32(Meta.IntrinsicHeight * 1.5));
                 backViewBottom.SetBackgroundColor(Color.Blue);
                 backBottomLayout.AddRule(LayoutRules.CenterHorizontal);

@@ -227,7 +227,7 @@ namespace me.lanrovia.tether.Home
 				public void OnClick (View v)
 				{
 					try {
-						PopupMenu popup = new PopupMenu(clsStaticFunctions.sliding, (View)(ImageButton)v);
+						PopupMenu popup = new PopupMenu(clsStaticFunctions.sliding, (ImageButton)v);
 						main.HandelPopupMenu(item, popup);
 					} catch (Exception e) {
 						Xamarin.Insights.Report (e);

@@ -49,7 +49,7 @@ namespace me.lanrovia.tether.Home
 			try {
 				view = LayoutInflater.From (clsStaticFunctions.sliding.ApplicationContext).Inflate(Resource.Layout.OnRadio, null, false);
 
-				lstSoundCloudSearch = (ListView)view.FindViewById<ListView>(Resource.Id.lstSoundCloudSearch);
+				lstSoundCloudSearch = view.FindViewById<ListView>(Resource.Id.lstSoundCloudSearch);
 				lstSoundCloudSearch.Adapter = new OnRadioSearchSource (this, context, clsStaticFunctions.OnRadioSearchResult);
 			} catch (Exception ex) {
 				Xamarin.Insights.Report (ex);

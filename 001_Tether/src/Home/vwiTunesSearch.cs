@@ -166,7 +166,7 @@ namespace me.lanrovia.tether.Home
 				try {
 					
 					iTunesSearchResult item = GetItemAtPosition(int.Parse ((((View)sender).Tag).ToString ())); 
-					PopupMenu popup = new PopupMenu(clsStaticFunctions.sliding, (View)(ImageButton)sender);
+					PopupMenu popup = new PopupMenu(clsStaticFunctions.sliding, (ImageButton)sender);
 					HandelPopupMenu(item, popup);
 				} catch (Exception ex) {
 					Xamarin.Insights.Report (ex);
