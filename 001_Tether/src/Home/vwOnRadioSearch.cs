@@ -360,8 +360,7 @@ namespace me.lanrovia.tether.Home
 				{
 					try {
 						int iCurrentIndex=int.Parse( v.Tag.ToString());
-						var currentItem= main.lstPlayLists[iCurrentIndex];
-						PlayLists pl = currentItem;
+						PlayLists pl = main.lstPlayLists[iCurrentIndex];
 						clsStaticFunctions.db._PlayListDB.InsertPlayListItem (pl.UserPlaylistLocalID, pl.UserPlaylistExternalID, item.Name, "", item.TrackURL, "", "", false, item.Image);
 						main.dialogChoosePlayList.Dismiss ();
 						clsStaticFunctions.DisplayAlertDialog(clsStaticFunctions.sliding,"Added to playlist: " + pl.UserPlaylist_Name);
