@@ -729,7 +729,7 @@ namespace me.lanrovia.tether.Home
             }
         }
 
-        public void AlertDialog_DismissClick(Object sender1, DialogClickEventArgs arg)
+        public void AlertDialog_DismissClick(Object sender, DialogClickEventArgs arg)
         {
             try
             {

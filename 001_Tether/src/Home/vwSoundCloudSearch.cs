@@ -76,8 +76,8 @@ namespace me.lanrovia.tether.Home
             {
                 this.lstPlayLists = clsStaticFunctions.db._PlayListDB.SelectPlayListsUserCreated();
 
-                LayoutInflater inflater2 = (LayoutInflater)clsStaticFunctions.sliding.GetSystemService(Context.LayoutInflaterService);
-                View view = inflater2.Inflate(Resource.Layout.ChoosePlayList, null);
+                LayoutInflater inflater = (LayoutInflater)clsStaticFunctions.sliding.GetSystemService(Context.LayoutInflaterService);
+                View view = inflater.Inflate(Resource.Layout.ChoosePlayList, null);
                 ListView lstPlayLists = view.FindViewById<ListView>(Resource.Id.lstPlayLists);
                 lstPlayLists.Adapter = new PlayListsSource(this, item);
                 dialogChoosePlayList = new Dialog(clsStaticFunctions.sliding, Resource.Style.Theme_PopUpWindow);
