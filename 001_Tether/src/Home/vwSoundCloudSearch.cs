@@ -35,7 +35,7 @@ namespace me.lanrovia.tether.Home
         public Dialog dialogChoosePlayList;
         List<PlayLists> lstPlayLists;
 
-        protected vwSoundCloudSearch(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        protected vwSoundCloudSearch(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
             init();
         }
@@ -169,7 +169,7 @@ namespace me.lanrovia.tether.Home
             {
                 try
                 {
-                    global::Android.Views.View view = convertView;
+                    View view = convertView;
                     if (convertView == null)
                         view = LayoutInflater.From(_context).Inflate(Resource.Layout.SearchCellItem, null, false);
 
@@ -295,7 +295,7 @@ namespace me.lanrovia.tether.Home
                 {
                     try
                     {
-                        global::Android.Widget.PopupMenu popup = new PopupMenu(clsStaticFunctions.sliding, (ImageButton)v);
+                        PopupMenu popup = new PopupMenu(clsStaticFunctions.sliding, (ImageButton)v);
                         main.HandelPopupMenu(item, popup);
                     }
                     catch (System.Exception ex)
