@@ -35,7 +35,7 @@ namespace me.lanrovia.tether.Home
         public Dialog dialogChoosePlayList;
         List<PlayLists> lstPlayLists;
 
-        protected vwSoundCloudSearch(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        protected vwSoundCloudSearch(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
             init();
         }
@@ -76,8 +76,8 @@ namespace me.lanrovia.tether.Home
             {
                 this.lstPlayLists = clsStaticFunctions.db._PlayListDB.SelectPlayListsUserCreated();
 
-                LayoutInflater inflater2 = (LayoutInflater)clsStaticFunctions.sliding.GetSystemService(Context.LayoutInflaterService);
-                View view = inflater2.Inflate(Resource.Layout.ChoosePlayList, null);
+                LayoutInflater inflater = (LayoutInflater)clsStaticFunctions.sliding.GetSystemService(Context.LayoutInflaterService);
+                View view = inflater.Inflate(Resource.Layout.ChoosePlayList, null);
                 ListView lstPlayLists = view.FindViewById<ListView>(Resource.Id.lstPlayLists);
                 lstPlayLists.Adapter = new PlayListsSource(this, item);
                 dialogChoosePlayList = new Dialog(clsStaticFunctions.sliding, Resource.Style.Theme_PopUpWindow);
@@ -169,7 +169,7 @@ namespace me.lanrovia.tether.Home
             {
                 try
                 {
-                    global::Android.Views.View view = convertView;
+                    View view = convertView;
                     if (convertView == null)
                         view = LayoutInflater.From(_context).Inflate(Resource.Layout.SearchCellItem, null, false);
 
@@ -295,7 +295,7 @@ namespace me.lanrovia.tether.Home
                 {
                     try
                     {
-                        global::Android.Widget.PopupMenu popup = new PopupMenu(clsStaticFunctions.sliding, (ImageButton)v);
+                        PopupMenu popup = new PopupMenu(clsStaticFunctions.sliding, (ImageButton)v);
                         main.HandelPopupMenu(item, popup);
                     }
                     catch (System.Exception ex)
