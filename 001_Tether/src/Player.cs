@@ -535,12 +535,12 @@ namespace me.lanrovia.tether
 
                 LayoutInflater inflater = (LayoutInflater)GetSystemService(Context.LayoutInflaterService);
 
-                View aay = inflater.Inflate(Resource.Layout.MyLibraryIntentDialog, null);
-                ListView lstPlayListsView = (ListView)aay.FindViewById(Resource.Id.lstPlayListitems);
+                View view = inflater.Inflate(Resource.Layout.MyLibraryIntentDialog, null);
+                ListView lstPlayListsView = (ListView)view.FindViewById(Resource.Id.lstPlayListitems);
 
-                ImageButton btnAddNewPlaylist = aay.FindViewById<ImageButton>(Resource.Id.btnAddNewPlaylist);
-                Button btnSaveNewPlaylist = aay.FindViewById<Button>(Resource.Id.btnSaveNewPlaylist);
-                EditText txtNewPlaylist = aay.FindViewById<EditText>(Resource.Id.txtNewPlaylist);
+                ImageButton btnAddNewPlaylist = view.FindViewById<ImageButton>(Resource.Id.btnAddNewPlaylist);
+                Button btnSaveNewPlaylist = view.FindViewById<Button>(Resource.Id.btnSaveNewPlaylist);
+                EditText txtNewPlaylist = view.FindViewById<EditText>(Resource.Id.txtNewPlaylist);
 
                 btnAddNewPlaylist.Click += delegate
                 {
@@ -570,7 +570,7 @@ namespace me.lanrovia.tether
 
                 lstPlayListsView.Adapter = new PlayListsSource(this);
                 dialogChoosePlayList = new Dialog(this, Resource.Style.Dialog);
-                dialogChoosePlayList.SetContentView(aay);
+                dialogChoosePlayList.SetContentView(view);
                 dialogChoosePlayList.SetCanceledOnTouchOutside(true);
 
                 dialogChoosePlayList.Window.Attributes.Height = ViewGroup.LayoutParams.WrapContent;
