@@ -2041,11 +2041,11 @@ namespace me.lanrovia.tether
 
                     if (!string.IsNullOrEmpty(currentSong.LocalPath))
                     {
-                        string strPath = GetMimeType(currentSong.LocalPath);
+                        string strFileType = GetMimeType(currentSong.LocalPath);
 
-                        if (strPath != null && strPath != "")
+                        if (strFileType != null && strFileType != "")
                         {
-                            if (strPath == "video")
+                            if (strFileType == "video")
                             {
                                 bCurrentIsLocalVideo = true;
 
@@ -2054,7 +2054,7 @@ namespace me.lanrovia.tether
                                 vidLocal.SetVideoURI(uri);
                                 vidLocal.Start();
                             }
-                            else if (strPath == "audio")
+                            else if (strFileType == "audio")
                             {
                                 imgTether.Visibility = ViewStates.Visible;
 
