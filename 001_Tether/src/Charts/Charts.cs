@@ -410,7 +410,7 @@ namespace me.lanrovia.tether.Charts
 					ImageView imgArticleItem;
 					RelativeLayout relativeLayout;
 
-					LayoutInflater inflater = (LayoutInflater)LayoutInflater.From(main);
+					LayoutInflater inflater = LayoutInflater.From(main);
 
 					view = inflater.Inflate (Resource.Layout.ChartItemLayout, null, false);
 

@@ -346,11 +346,11 @@ namespace me.lanrovia.tether.LiveArchive
 					{								
 						ctrlRow = LayoutInflater.From (main).Inflate (Resource.Layout.ArchiveListItem,null,false);
 
-						FrameLayout flImg = (FrameLayout) ctrlRow.FindViewById<FrameLayout> (Resource.Id.flImg);
+						FrameLayout flImg = ctrlRow.FindViewById<FrameLayout> (Resource.Id.flImg);
 						flImg.LayoutParameters = new AbsListView.LayoutParams (iItemSize, iItemSize);					
 						flImg.Background = style;
 
-						RelativeLayout rlImg = (RelativeLayout)ctrlRow.FindViewById<RelativeLayout> (Resource.Id.rlImg);
+						RelativeLayout rlImg = ctrlRow.FindViewById<RelativeLayout> (Resource.Id.rlImg);
 						rlImg.LayoutParameters = fl;										
 						drawable = (Android.Graphics.Drawables.ClipDrawable)rlImg.Background;	
 						drawable.SetLevel (2800);											

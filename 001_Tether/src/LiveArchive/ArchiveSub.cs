@@ -321,7 +321,7 @@ namespace me.lanrovia.tether.LiveArchive
 
                     imageLoader = ImageLoader.Instance;
 
-                    options = new DisplayImageOptions.Builder().ShowImageOnLoading(Resource.Drawable.ic_stub).CacheInMemory(true).CacheOnDisk(true).Displayer(new RoundedBitmapDisplayer((int)(iItemSize / 2)))
+                    options = new DisplayImageOptions.Builder().ShowImageOnLoading(Resource.Drawable.ic_stub).CacheInMemory(true).CacheOnDisk(true).Displayer(new RoundedBitmapDisplayer(iItemSize / 2))
             
                                .Build();
 

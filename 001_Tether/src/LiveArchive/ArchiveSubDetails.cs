@@ -42,7 +42,7 @@ namespace me.lanrovia.tether.LiveArchive
                 this.ActionBar.SetDisplayShowTitleEnabled (false);
                 this.ActionBar.SetCustomView(Resource.Layout.ActionBar);
                 this.ActionBar.SetDisplayShowCustomEnabled(true);             
-                TextView txtHeader = (TextView)ActionBar.CustomView.FindViewById<TextView>(Resource.Id.txtCustomHeader);
+                TextView txtHeader = ActionBar.CustomView.FindViewById<TextView>(Resource.Id.txtCustomHeader);
                 string sArchiveName = Intent.GetStringExtra("ArchiveSubDetailsName");
                 txtHeader.Text = sArchiveName;
                 ImageButton btnBack = ActionBar.CustomView.FindViewById<ImageButton>(Resource.Id.btn_back);
