@@ -365,31 +365,31 @@ namespace me.lanrovia.tether.LiveArchive
                 {
                     TetherWebAPI_GetArchiveSubList_Result result = lst[position];
 
-                    View convertView1 = convertView;
+                    View rowView = convertView;
                  
                     if (dicArchive.ContainsKey(result.ArchiveSubList_ID))
                     {
-                        convertView1 = dicArchive[result.ArchiveSubList_ID];
+                        rowView = dicArchive[result.ArchiveSubList_ID];
                     }
                     else
                     {
-                        convertView1 = LayoutInflater.From(main).Inflate(Resource.Layout.ArchiveSubItem, null, false);
+                        rowView = LayoutInflater.From(main).Inflate(Resource.Layout.ArchiveSubItem, null, false);
 
-                        FrameLayout flItem = convertView1.FindViewById<FrameLayout>(Resource.Id.flArchiveSub);
+                        FrameLayout flItem = rowView.FindViewById<FrameLayout>(Resource.Id.flArchiveSub);
                         flItem.LayoutParameters = new AbsListView.LayoutParams(iItemSize, iItemSize);
                         flItem.Background = style;
 
-                        RelativeLayout rlPb = convertView1.FindViewById<RelativeLayout>(Resource.Id.rlArchiveSub);
+                        RelativeLayout rlPb = rowView.FindViewById<RelativeLayout>(Resource.Id.rlArchiveSub);
                         rlPb.LayoutParameters = fl;
 
                         drawable = (ClipDrawable)rlPb.Background;
                         drawable.SetLevel(2800);
 
-                        TextView textView = convertView1.FindViewById<TextView>(Resource.Id.tvArchiveSubName);
-                        ImageView imageView = convertView1.FindViewById<ImageView>(Resource.Id.imgArchiveSub);
+                        TextView textView = rowView.FindViewById<TextView>(Resource.Id.tvArchiveSubName);
+                        ImageView imageView = rowView.FindViewById<ImageView>(Resource.Id.imgArchiveSub);
 
                         textView.Text = result.ArchiveSubList_DisplayName;
-                        var progressBar = convertView1.FindViewById<ProgressBar>(Resource.Id.pbArchiveSub);
+                        var progressBar = rowView.FindViewById<ProgressBar>(Resource.Id.pbArchiveSub);
                         DiskCacheUtils.RemoveFromCache(result.ArchiveSubList_ImageURL, imageLoader.DiskCache);
 
                         if (Tether.clsUserMetaData.IsSubscriped == false)
@@ -421,10 +421,10 @@ namespace me.lanrovia.tether.LiveArchive
                        );
 
 
-                        dicArchive.Add(result.ArchiveSubList_ID, convertView1);
+                        dicArchive.Add(result.ArchiveSubList_ID, rowView);
 
                     }
-                    return convertView1;
+                    return rowView;
                 }
                 catch (Exception ex)
                 {
