@@ -68,7 +68,7 @@ namespace me.lanrovia.tether.LiveArchive
                 int iParentID = this.Intent.GetIntExtra("ParentID", 0);
                 iArchiveMain = this.Intent.GetIntExtra("ArchiveMainID", 0);
                 string sMainDisplayName = this.Intent.GetStringExtra("ArchiveMainDisplayName");
-                string sMainDescription = this.Intent.GetStringExtra("ArchiveMainLogo");
+                string sMainLogo = this.Intent.GetStringExtra("ArchiveMainLogo");
                 gridArchiveSub = FindViewById<GridView>(Resource.Id.grdArchiveSub);
                 if (iParentID == 0)
                     this.FillGrid(null);
@@ -81,7 +81,7 @@ namespace me.lanrovia.tether.LiveArchive
                 options = new DisplayImageOptions.Builder().ShowImageOnLoading(Resource.Drawable.ic_stub).CacheInMemory(true).CacheOnDisk(true).Displayer(new RoundedBitmapDisplayer(180))
              
                 .Build();
-                imageLoader.DisplayImage(sMainDescription, imgArchiveMainLogo, options, new ImageLoadingListener(
+                imageLoader.DisplayImage(sMainLogo, imgArchiveMainLogo, options, new ImageLoadingListener(
                     (imageUri, view, loadedImage) =>
 
 
