@@ -179,11 +179,11 @@ namespace me.lanrovia.tether.LiveArchive
             {
                 try
                 {
-                    TetherWebAPI_GetArchivedEvents_Result item = lst[position];
+                    TetherWebAPI_GetArchivedEvents_Result c = lst[position];
                     View view = convertView;
-                    if (dicArchive.ContainsKey(item.Album_ID))
+                    if (dicArchive.ContainsKey(c.Album_ID))
                     {
-                        view = dicArchive[item.Album_ID];
+                        view = dicArchive[c.Album_ID];
                     }
                     else
                     {
@@ -191,15 +191,15 @@ namespace me.lanrovia.tether.LiveArchive
                         TextView txtTitle = view.FindViewById<TextView>(Resource.Id.txtTitle);
                         TextView txtdesc = view.FindViewById<TextView>(Resource.Id.txtdesc);
                         ImageView imgArchived = view.FindViewById<ImageView>(Resource.Id.imgArchive);
-                        txtTitle.Text = item.Album_EName;
+                        txtTitle.Text = c.Album_EName;
                         txtdesc.Text ="";
                         imgArchived.SetScaleType(ImageView.ScaleType.Matrix);
                         if (clsUserMetaData.IsSubscriped == false)
                         {
-                            if (item.Album_ShowForUnsubscribe == false)
+                            if (c.Album_ShowForUnsubscribe == false)
                                 GrayStyle(imgArchived);
                         }
-                        imageLoader.DisplayImage(item.Album_Image, imgArchived, options, new ImageLoadingListener((imageUri, view1, loadedImage) =>
+                        imageLoader.DisplayImage(c.Album_Image, imgArchived, options, new ImageLoadingListener((imageUri, view1, loadedImage) =>
                         {
                            
                         }, (imageUri, view1) =>
